@@ -828,7 +828,7 @@ namespace Universal_Camera_Controller
       {
          this.camera.ClearPane();
          this.tabMenu.Items.Clear();
-         this.tabMenu.Items.Clear();
+         this.configButton.Image = Universal_Camera_Controller.Properties.Resources.advancedbutton;
       }
 
       private void imageButton_Click(object sender, System.EventArgs e)

@@ -1,0 +1,57 @@
+using System;
+using System.Windows.Forms;
+
+namespace Universal_Camera_Controller
+{
+   /// <summary>
+   /// The host of the camera panes, under MainForm's tab menu. The cameras add their group boxes
+   /// to it and reach the main form through it.
+   /// </summary>
+   public class Blank : System.Windows.Forms.Form
+   {
+      private MainForm mainForm;
+
+      public Blank(MainForm mainForm)
+      {
+         this.mainForm = mainForm;
+
+         InitializeComponent();
+      }
+
+      public uint permissionLevel
+      {
+         get { return this.mainForm.permissionLevel; }
+      }
+
+      public void UpdateLog(string logText)
+      {
+         this.mainForm.UpdateLog(logText);
+      }
+
+      public void ChangeConnectionIndicator(int state)
+      {
+         this.mainForm.ChangeConnectionIndicator(state);
+      }
+
+      public void LostConnection()
+      {
+         this.mainForm.Disconnect();
+      }
+
+      private void InitializeComponent()
+      {
+          this.SuspendLayout();
+          // 
+          // Blank
+          // 
+          this.AutoScroll = true;
+          this.BackColor = System.Drawing.Color.WhiteSmoke;
+          this.ClientSize = new System.Drawing.Size(367, 415);
+          this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+          this.Name = "Blank";
+          this.ShowInTaskbar = false;
+          this.Text = "Blank";
+          this.ResumeLayout(false);
+      }
+   }
+}
