@@ -123,8 +123,12 @@ namespace Restore
 				return true;
 			}
 
-			// Any name without "COM" is taken as a Camera Link entry from GetSerialPorts; a
-			// shorter string throws here.
+			// A name that is neither "COM" nor "Camera Link" (such as /dev/ttyS0) is no port here.
+			if (!port.Contains("Camera Link"))
+			{
+				return false;
+			}
+
 			port = port.Remove(0, 12); //clear phrase "Camera Link "
 			port = port.Remove(2);	//leave only a number representing camera link port
 			UInt32 p = Convert.ToUInt32(port);
