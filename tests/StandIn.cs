@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+
+namespace Tests
+{
+    /// <summary>
+    /// Points the clallserial stand-in at a fresh memory folder and the given cameras for one test.
+    /// </summary>
+    class StandIn : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "clallserial-" + Guid.NewGuid().ToString("N"));
+
+        public StandIn(string ports = "swir,cnv")
+        {
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("CLALLSERIAL_DIR", Folder);
+            Environment.SetEnvironmentVariable("CLALLSERIAL_PORTS", ports);
+        }
+
+        public string MemoryFile(int port, string kind)
+        {
+            return Path.Combine(Folder, string.Format("port{0:00}-{1}.mem", port, kind));
+        }
+
+        public void Unplug(int port)
+        {
+            File.WriteAllText(Path.Combine(Folder, string.Format("port{0:00}.unplugged", port)), "");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+}
