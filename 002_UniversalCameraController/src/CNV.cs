@@ -629,7 +629,7 @@ namespace Universal_Camera_Controller
 
         /// <summary>
         /// Builds the status group. The labels are only placeholders until UpdatePanel fills in the
-        /// status text and the two build numbers.
+        /// status text, the two build numbers, the serial number and the part number.
         /// </summary>
         private void LaunchStatus()
         {
@@ -1476,6 +1476,8 @@ namespace Universal_Camera_Controller
                 UpdateStatus();
                 GetXilinxBuildNumber();
                 GetLatticeBuildNumber();
+                GetSerialNumber();
+                GetPartNumber();
             }
             else if (currentPane == "Processing") { }
             else if (currentPane == "Parameters")
@@ -1568,7 +1570,7 @@ namespace Universal_Camera_Controller
             Read(0x7B, ref register7B);
             data = register7B & 0xFFFF;
             string partNumber = data.ToString();
-            partNumberText.Text = string.Format("Serial Number: {0}", partNumber);
+            serialNumberText.Text = string.Format("Serial Number: {0}", partNumber);
         }
 
         /// <summary>

@@ -1222,6 +1222,7 @@ namespace Universal_Camera_Controller
                 this.UpdateBrightness();
                 this.UpdateContrast();
                 this.UpdateExposure();
+                this.UpdateNoiseSuppression();
                 this.UpdateGain();
                 this.UpdateTestPattern();
                 this.UpdateZoom();
