@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Universal_Camera_Controller;
+using Xunit;
 
 namespace Tests
 {
@@ -79,6 +80,60 @@ namespace Tests
         {
             Button button = Field<Button>(Main, name);
             return Click(wait, () => button.PerformClick());
+        }
+
+        /// <summary>A control of the camera's current pane.</summary>
+        public T Pane<T>(string name)
+        {
+            return Field<T>(Field<Camera>(Main, "camera"), name);
+        }
+
+        /// <summary>Clicks a control as the user does (a check box or radio button changes first).</summary>
+        public IAsyncResult UserClick(Control control, bool wait = true)
+        {
+            return Click(wait, () => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty }));
+        }
+
+        /// <summary>Moves a slider as the user does.</summary>
+        public void Slide(TrackBar trackBar, int value)
+        {
+            Do(() =>
+            {
+                trackBar.Value = value;
+                typeof(TrackBar).GetMethod("OnScroll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(trackBar, new object[] { EventArgs.Empty });
+            });
+        }
+
+        /// <summary>Clicks a tab of the tab menu.</summary>
+        public void Tab(string text)
+        {
+            MenuStrip tabMenu = Field<MenuStrip>(Main, "tabMenu");
+            Do(() => tabMenu.Items.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick());
+        }
+
+        public string Status()
+        {
+            return Do(() => Field<ToolStripStatusLabel>(Main, "statusLabel").Text + " " + Field<ToolStripStatusLabel>(Main, "portLabel").Text);
+        }
+
+        /// <summary>Camera > Connect, and waits for the connection to be made.</summary>
+        public void Connect(string port)
+        {
+            Menu("Camera", "Connect");
+            Assert.Equal("Connected on " + port, Status());
+        }
+
+        public string LogText()
+        {
+            Log log = Field<Log>(Main, "log");
+            return Do(() => Field<TextBox>(log, "logTextBox").Text);
+        }
+
+        /// <summary>Waits for the message box with the given text, then answers it with the button.</summary>
+        public void AnswerMessageBox(string text, string button)
+        {
+            Form box = WaitFor(f => f.GetType().Name == "MessageBoxForm" && Describe(f).Contains(text));
+            box.Invoke(new Action(() => box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick()));
         }
 
         /// <summary>Waits for an open window that matches.</summary>

@@ -22,6 +22,14 @@ namespace Tests
             return Path.Combine(Folder, string.Format("port{0:00}-{1}.mem", port, kind));
         }
 
+        /// <summary>Gives the SWIR camera on port 00 these EPROM bytes.</summary>
+        public void SwirEprom(byte[] eprom)
+        {
+            byte[] memory = new byte[16 + 16 + 16 + 1 + 8 * 256 + 8 * 655360];
+            eprom.CopyTo(memory, 0);
+            File.WriteAllBytes(MemoryFile(0, "swir"), memory);
+        }
+
         public void Unplug(int port)
         {
             File.WriteAllText(Path.Combine(Folder, string.Format("port{0:00}.unplugged", port)), "");

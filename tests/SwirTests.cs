@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Universal_Camera_Controller;
+using Xunit;
+using Settings = Universal_Camera_Controller.Properties.Settings;
+
+namespace Tests
+{
+    [Collection("serial")]
+    public class SwirTests : IDisposable
+    {
+        const string Port = "Camera Link 00, SWIR camera stand-in";
+        readonly StandIn standIn = new StandIn();
+
+        public SwirTests()
+        {
+            MainFormTests.ResetSettings();
+        }
+
+        public void Dispose()
+        {
+            standIn.Dispose();
+        }
+
+        static bool OnPane(App app, string group)
+        {
+            Blank blank = App.Field<Blank>(app.Main, "blank");
+            Control control = app.Pane<Control>(group);
+            return app.Do(() => blank.Controls.Contains(control));
+        }
+
+        [Fact]
+        public void AutoConnectFindsTheCameraAndOpensTheStatusPane()
+        {
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                Assert.Equal("SWIR Camera Controller", app.Do(() => app.Main.Text));
+                Assert.True(app.Do(() => App.Field<Button>(app.Main, "statusButton").Visible && App.Field<Button>(app.Main, "imageButton").Visible && App.Field<Button>(app.Main, "configButton").Visible));
+                Assert.True(OnPane(app, "statusGroup"));
+            }
+        }
+
+        [Fact]
+        public void ConnectsToTheChosenPortAndType()
+        {
+            Settings.Default.Advanced = 1;
+            using (App app = new App())
+            {
+                app.Menu(false, "Camera", "Connect");
+                app.CloseMessageBox("Please select a port.");
+                app.Menu("Tools", "Connection", Port);
+                app.Menu(false, "Camera", "Connect");
+                app.CloseMessageBox("Please select a camera.");
+                app.Menu("Camera", "Type", "SWIR");
+
+                app.Connect(Port);
+            }
+        }
+
+        [Fact]
+        public void DisconnectHidesTheCategories()
+        {
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                app.Menu("Camera", "Disconnect");
+
+                Assert.Equal("Not Connected ", app.Status());
+                Assert.False(app.Do(() => App.Field<Button>(app.Main, "statusButton").Visible));
+                Assert.False(OnPane(app, "statusGroup"));
+            }
+        }
+
+        [Fact]
+        public void ACameraThatStopsAnsweringIsDisconnected()
+        {
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                standIn.Unplug(0);
+
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => app.Status() == "Not Connected ", 10000));
+            }
+        }
+
+        [Fact]
+        public void TheCommandDialogSendsATypedCommandAndKeepsItsHistory()
+        {
+            Settings.Default.Advanced = 2;
+            Settings.Default.Port = "Auto";
+            string history = Path.Combine(Application.StartupPath, "SWIR_Camera_Controller_savedcommands.jdt");
+            File.Delete(history);
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                app.Menu("View", "Command Dialog");
+                TextBox text = app.Pane<TextBox>("commandTextBox");
+                app.Do(() =>
+                {
+                    text.Text = "04";
+                    typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(text, new object[] { new KeyEventArgs(Keys.Return) });
+                });
+                Assert.Equal("04 27 ", app.Do(() => text.Text));
+
+                app.Menu("View", "Command Dialog");
+                Assert.Equal("04", File.ReadAllText(history));
+            }
+            File.Delete(history);
+        }
+
+        [Fact]
+        public void StatusPaneShowsPartAndSerialNumber()
+        {
+            byte[] eprom = new byte[16];
+            eprom[0x7] = 0xD2; eprom[0x6] = 0x04;
+            eprom[0x8] = (byte)'A'; eprom[0x9] = (byte)'B'; eprom[0xA] = (byte)'C'; eprom[0xB] = (byte)'D';
+            eprom[0xE] = 0x2E; eprom[0xD] = 0x16; eprom[0xC] = 0x01;
+            standIn.SwirEprom(eprom);
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                Assert.Equal("Part Number: 43-0001234-AB-CD", app.Do(() => app.Pane<Label>("partNumberText").Text));
+                Assert.Equal("Serial Number: 71214", app.Do(() => app.Pane<Label>("serialNumberText").Text));
+            }
+        }
+
+        [Fact]
+        public void ImagePaneShowsWhatWasSetWhenOpenedAgain()
+        {
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                app.Button("imageButton");
+                app.Slide(app.Pane<TrackBar>("brightnessTrackBar"), -3);
+                app.Slide(app.Pane<TrackBar>("contrastTrackBar"), 40);
+                app.Slide(app.Pane<TrackBar>("exposureTrackBar"), 10);
+                app.Slide(app.Pane<TrackBar>("noiseSuppTrackBar"), 4);
+                app.UserClick(app.Pane<RadioButton>("gainLowRadioButton"));
+                app.UserClick(app.Pane<RadioButton>("testPatternOnButton"));
+                app.UserClick(app.Pane<RadioButton>("zoom2XButton"));
+                app.UserClick(app.Pane<CheckBox>("contrastCheckBox"));
+
+                app.Button("statusButton");
+                app.Button("imageButton");
+
+                Assert.Equal(-3, app.Do(() => app.Pane<TrackBar>("brightnessTrackBar").Value));
+                Assert.Equal(40, app.Do(() => app.Pane<TrackBar>("contrastTrackBar").Value));
+                Assert.True(app.Do(() => app.Pane<CheckBox>("contrastCheckBox").Checked));
+                Assert.Equal(10, app.Do(() => app.Pane<TrackBar>("exposureTrackBar").Value));
+                Assert.Equal(4, app.Do(() => app.Pane<TrackBar>("noiseSuppTrackBar").Value));
+                Assert.True(app.Do(() => app.Pane<RadioButton>("gainLowRadioButton").Checked));
+                Assert.True(app.Do(() => app.Pane<RadioButton>("testPatternOnButton").Checked));
+                Assert.True(app.Do(() => app.Pane<RadioButton>("zoom2XButton").Checked));
+            }
+        }
+
+        [Fact]
+        public void SetupPaneShowsWhatWasSetWhenOpenedAgain()
+        {
+            Environment.SetEnvironmentVariable("CLALLSERIAL_PORTS", "swir15");
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                app.Button("configButton");
+                Assert.True(OnPane(app, "randomPhaseGroup"));
+                app.UserClick(app.Pane<RadioButton>("coolingOnButton"));
+                app.UserClick(app.Pane<RadioButton>("outputNTSCButton"));
+                app.UserClick(app.Pane<CheckBox>("readoutInvertCheckBox"));
+
+                app.Button("statusButton");
+                app.Button("configButton");
+
+                Assert.True(app.Do(() => app.Pane<RadioButton>("coolingOnButton").Checked));
+                Assert.True(app.Do(() => app.Pane<RadioButton>("outputNTSCButton").Checked));
+                Assert.True(app.Do(() => app.Pane<CheckBox>("readoutInvertCheckBox").Checked));
+            }
+        }
+
+        [Fact]
+        public void NucPaneCapturesBothReferences()
+        {
+            Settings.Default.Advanced = 1;
+            Settings.Default.Port = "Auto";
+            Settings.Default.ViewLog = true;
+            using (App app = new App())
+            {
+                app.Connect(Port);
+                app.Button("configButton");
+                app.Tab("NUC");
+
+                IAsyncResult click = app.UserClick(app.Pane<Button>("nucCaptureDarkButton"), false);
+                app.AnswerMessageBox("Is the lens covered?", "Yes");
+                app.Main.EndInvoke(click);
+                click = app.UserClick(app.Pane<Button>("nucCaptureFlashingButton"), false);
+                app.AnswerMessageBox("Is the lens covered?", "Yes");
+                app.Main.EndInvoke(click);
+
+                string log = app.LogText();
+                Assert.Contains("Sending command 20\r\nCommand 20 succeeded", log);
+                Assert.Contains("Sending command 23\r\nCommand 23 succeeded", log);
+            }
+        }
+    }
+}
