@@ -841,6 +841,9 @@ namespace Universal_Camera_Controller
             // UpdateContrast.
             this.agcContrastTrackBar.Maximum = 45056;
             this.agcContrastTrackBar.Minimum = 4;
+            // Set at the minimum, as the noise slider's Value, so that Mono does not raise
+            // Scroll (and write the camera) when it moves the value there as the slider is shown.
+            this.agcContrastTrackBar.Value = 4;
             this.agcContrastTrackBar.Name = "agcContrastTrackBar";
             this.agcContrastTrackBar.Size = new System.Drawing.Size(181, 28);
             this.agcContrastTrackBar.TabIndex = 2;
@@ -881,6 +884,7 @@ namespace Universal_Camera_Controller
             // window in registers 0x06 and 0x07.
             this.exposureTrackBar.Maximum = 1025;
             this.exposureTrackBar.Minimum = 1;
+            this.exposureTrackBar.Value = 1;
             this.exposureTrackBar.Name = "exposureTrackBar";
             this.exposureTrackBar.Size = new System.Drawing.Size(181, 28);
             this.exposureTrackBar.TabIndex = 2;

@@ -17,6 +17,20 @@ namespace Universal_Camera_Controller
          InitializeComponent();
       }
 
+      /// <summary>
+      /// The jobs end the dialog by disposing it. It is closed first, as Mono otherwise leaves its
+      /// owner disabled.
+      /// </summary>
+      protected override void Dispose(bool disposing)
+      {
+         if (disposing && this.Modal)
+         {
+            this.Close();
+         }
+
+         base.Dispose(disposing);
+      }
+
       private void InitializeComponent()
       {
           this.progressBar = new System.Windows.Forms.ProgressBar();
