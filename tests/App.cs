@@ -1,10 +1,13 @@
 using System;
+using System.ComponentModel;
+using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Universal_Camera_Controller;
 using Xunit;
+using Settings = Universal_Camera_Controller.Properties.Settings;
 
 namespace Tests
 {
@@ -14,15 +17,47 @@ namespace Tests
     /// </summary>
     class App : IDisposable
     {
-        readonly Thread thread;
+        // Every start runs on one thread, kept for the whole test run: Mono's WinForms
+        // synchronization context (which BackgroundWorker reports through) stays with the thread
+        // that first made it, as it does in the program, where one thread runs the whole time.
+        static Thread thread;
+        static readonly AutoResetEvent start = new AutoResetEvent(false);
+        static readonly AutoResetEvent ended = new AutoResetEvent(false);
         public MainForm Main;
 
         public App()
         {
-            thread = new Thread(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, null));
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Main = (MainForm)WaitFor(f => f is MainForm && f.Visible);
+            if (thread == null)
+            {
+                thread = new Thread(Run);
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+            }
+            start.Set();
+            Main = (MainForm)WaitFor(f => f is MainForm && !f.IsDisposed && f.Visible);
+        }
+
+        static void Run()
+        {
+            while (start.WaitOne())
+            {
+                try
+                {
+                    typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
+                }
+                finally
+                {
+                    ended.Set();
+                }
+            }
+        }
+
+        /// <summary>The settings of a first start (Mono's Settings.Reset keeps the saved ones).</summary>
+        public static void ResetSettings()
+        {
+            foreach (SettingsProperty setting in Settings.Default.Properties)
+                Settings.Default[setting.Name] = TypeDescriptor.GetConverter(setting.PropertyType).ConvertFromInvariantString((string)setting.DefaultValue);
         }
 
         public static T Field<T>(object owner, string name)
@@ -91,6 +126,9 @@ namespace Tests
         /// <summary>Clicks a control as the user does (a check box or radio button changes first).</summary>
         public IAsyncResult UserClick(Control control, bool wait = true)
         {
+            // Mono checks a radio button on PerformClick (or the mouse), not in OnClick.
+            if (control is RadioButton)
+                return Click(wait, ((RadioButton)control).PerformClick);
             return Click(wait, () => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty }));
         }
 
@@ -102,6 +140,33 @@ namespace Tests
                 trackBar.Value = value;
                 typeof(TrackBar).GetMethod("OnScroll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(trackBar, new object[] { EventArgs.Empty });
             });
+        }
+
+        /// <summary>Types text into a box and presses Enter.</summary>
+        public void Enter(TextBox box, string text)
+        {
+            Do(() =>
+            {
+                box.Text = text;
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+            });
+        }
+
+        /// <summary>Waits for the file dialog with the title, then chooses the file.</summary>
+        public static void ChooseFile(string title, string path)
+        {
+            Form dialog = WaitFor(f => f.Text == title);
+            dialog.Invoke(new Action(() =>
+            {
+                Control[] controls = Descendants(dialog).ToArray();
+                controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
+            }));
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
         /// <summary>Clicks a tab of the tab menu.</summary>
@@ -129,11 +194,23 @@ namespace Tests
             return Do(() => Field<TextBox>(log, "logTextBox").Text);
         }
 
-        /// <summary>Waits for the message box with the given text, then answers it with the button.</summary>
-        public void AnswerMessageBox(string text, string button)
+        /// <summary>Every window that Mono's X11 driver holds: Application.OpenForms lacks the file
+        /// dialogs.</summary>
+        static Form[] Windows()
+        {
+            Type hwnd = typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd");
+            System.Collections.Hashtable windows = (System.Collections.Hashtable)hwnd.GetField("windows", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            lock (windows)
+                return windows.Values.Cast<object>().Select(h => Control.FromHandle((IntPtr)hwnd.GetProperty("Handle").GetValue(h)) as Form).Where(f => f != null).Distinct().ToArray();
+        }
+
+        /// <summary>Waits for the message box with the given text, answers it with the button, and
+        /// waits for the click that showed it to end.</summary>
+        public void AnswerMessageBox(IAsyncResult click, string text, string button = "OK")
         {
             Form box = WaitFor(f => f.GetType().Name == "MessageBoxForm" && Describe(f).Contains(text));
             box.Invoke(new Action(() => box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick()));
+            Main.EndInvoke(click);
         }
 
         /// <summary>Waits for an open window that matches.</summary>
@@ -142,21 +219,12 @@ namespace Tests
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end)
             {
-                Form form = Application.OpenForms.Cast<Form>().ToArray().FirstOrDefault(match);
+                Form form = Windows().FirstOrDefault(f => { try { return match(f); } catch (InvalidOperationException) { return false; } });
                 if (form != null)
                     return form;
                 Thread.Sleep(50);
             }
             throw new TimeoutException("No such window");
-        }
-
-        /// <summary>Waits for the message box with the given text, then closes it.</summary>
-        public string CloseMessageBox(string text)
-        {
-            Form box = WaitFor(f => f.GetType().Name == "MessageBoxForm" && Describe(f).Contains(text));
-            string shown = Describe(box);
-            box.Invoke(new Action(() => box.Close()));
-            return shown;
         }
 
         static string Describe(Form form)
@@ -168,7 +236,7 @@ namespace Tests
         {
             if (!Main.IsDisposed)
                 Main.BeginInvoke(new Action(Main.Close));
-            thread.Join();
+            Assert.True(ended.WaitOne(30000), "The program did not end");
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Configuration;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -11,27 +9,8 @@ using Settings = Universal_Camera_Controller.Properties.Settings;
 namespace Tests
 {
     [Collection("serial")]
-    public class MainFormTests : IDisposable
+    public class MainFormTests : FormTest
     {
-        readonly StandIn standIn = new StandIn();
-
-        public MainFormTests()
-        {
-            ResetSettings();
-        }
-
-        /// <summary>The settings of a first start (Mono's Settings.Reset keeps the saved ones).</summary>
-        public static void ResetSettings()
-        {
-            foreach (SettingsProperty setting in Settings.Default.Properties)
-                Settings.Default[setting.Name] = TypeDescriptor.GetConverter(setting.PropertyType).ConvertFromInvariantString((string)setting.DefaultValue);
-        }
-
-        public void Dispose()
-        {
-            standIn.Dispose();
-        }
-
         static bool Visible(App app, string name)
         {
             return App.Shown(App.Field<ToolStripItem>(app.Main, name));
@@ -116,12 +95,13 @@ namespace Tests
         {
             using (App app = new App())
             {
-                app.Click(false, () => App.Field<ToolStripMenuItem>(app.Main, "logoItem").PerformClick());
+                IAsyncResult click = app.Click(false, () => App.Field<ToolStripMenuItem>(app.Main, "logoItem").PerformClick());
                 Form about = App.WaitFor(f => f is About);
                 string text = (string)about.Invoke(new Func<string>(() => App.Field<Label>(about, "aboutLabel").Text));
                 Assert.Contains("Universal Camera Controller", text);
                 Assert.Contains("1.96.7.0", text);
                 about.Invoke(new Action(about.Close));
+                app.Main.EndInvoke(click);
             }
         }
 

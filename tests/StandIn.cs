@@ -6,7 +6,7 @@ namespace Tests
     /// <summary>
     /// Points the clallserial stand-in at a fresh memory folder and the given cameras for one test.
     /// </summary>
-    class StandIn : IDisposable
+    public class StandIn : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "clallserial-" + Guid.NewGuid().ToString("N"));
 
@@ -38,6 +38,26 @@ namespace Tests
         public void Dispose()
         {
             Directory.Delete(Folder, true);
+        }
+    }
+
+    /// <summary>
+    /// Each test of the forms program starts from the settings of a first start, with a stand-in
+    /// of its own.
+    /// </summary>
+    public abstract class FormTest : IDisposable
+    {
+        protected readonly StandIn standIn;
+
+        protected FormTest(string ports = "swir,cnv")
+        {
+            standIn = new StandIn(ports);
+            App.ResetSettings();
+        }
+
+        public void Dispose()
+        {
+            standIn.Dispose();
         }
     }
 }

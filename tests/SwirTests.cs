@@ -9,21 +9,9 @@ using Settings = Universal_Camera_Controller.Properties.Settings;
 namespace Tests
 {
     [Collection("serial")]
-    public class SwirTests : IDisposable
+    public class SwirTests : FormTest
     {
         const string Port = "Camera Link 00, SWIR camera stand-in";
-        readonly StandIn standIn = new StandIn();
-
-        public SwirTests()
-        {
-            MainFormTests.ResetSettings();
-        }
-
-        public void Dispose()
-        {
-            standIn.Dispose();
-        }
-
         static bool OnPane(App app, string group)
         {
             Blank blank = App.Field<Blank>(app.Main, "blank");
@@ -49,11 +37,9 @@ namespace Tests
             Settings.Default.Advanced = 1;
             using (App app = new App())
             {
-                app.Menu(false, "Camera", "Connect");
-                app.CloseMessageBox("Please select a port.");
+                app.AnswerMessageBox(app.Menu(false, "Camera", "Connect"), "Please select a port.");
                 app.Menu("Tools", "Connection", Port);
-                app.Menu(false, "Camera", "Connect");
-                app.CloseMessageBox("Please select a camera.");
+                app.AnswerMessageBox(app.Menu(false, "Camera", "Connect"), "Please select a camera.");
                 app.Menu("Camera", "Type", "SWIR");
 
                 app.Connect(Port);
@@ -98,11 +84,7 @@ namespace Tests
                 app.Connect(Port);
                 app.Menu("View", "Command Dialog");
                 TextBox text = app.Pane<TextBox>("commandTextBox");
-                app.Do(() =>
-                {
-                    text.Text = "04";
-                    typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(text, new object[] { new KeyEventArgs(Keys.Return) });
-                });
+                app.Enter(text, "04");
                 Assert.Equal("04 27 ", app.Do(() => text.Text));
 
                 app.Menu("View", "Command Dialog");
@@ -191,12 +173,8 @@ namespace Tests
                 app.Button("configButton");
                 app.Tab("NUC");
 
-                IAsyncResult click = app.UserClick(app.Pane<Button>("nucCaptureDarkButton"), false);
-                app.AnswerMessageBox("Is the lens covered?", "Yes");
-                app.Main.EndInvoke(click);
-                click = app.UserClick(app.Pane<Button>("nucCaptureFlashingButton"), false);
-                app.AnswerMessageBox("Is the lens covered?", "Yes");
-                app.Main.EndInvoke(click);
+                app.AnswerMessageBox(app.UserClick(app.Pane<Button>("nucCaptureDarkButton"), false), "Is the lens covered?", "Yes");
+                app.AnswerMessageBox(app.UserClick(app.Pane<Button>("nucCaptureFlashingButton"), false), "Is the lens covered?", "Yes");
 
                 string log = app.LogText();
                 Assert.Contains("Sending command 20\r\nCommand 20 succeeded", log);

@@ -25,17 +25,33 @@ namespace Universal_Camera_Controller
 
       public void UpdateLog(string logText)
       {
-         this.mainForm.UpdateLog(logText);
+         if (!OnWorkerThread(new Action<string>(UpdateLog), logText))
+            this.mainForm.UpdateLog(logText);
       }
 
       public void ChangeConnectionIndicator(int state)
       {
-         this.mainForm.ChangeConnectionIndicator(state);
+         if (!OnWorkerThread(new Action<int>(ChangeConnectionIndicator), state))
+            this.mainForm.ChangeConnectionIndicator(state);
       }
 
       public void LostConnection()
       {
-         this.mainForm.Disconnect();
+         if (!OnWorkerThread(new Action(LostConnection)))
+            this.mainForm.Disconnect();
+      }
+
+      /// <summary>
+      /// The CNV jobs call in from their worker threads; the call is then handed to the window's
+      /// own thread, and true returned.
+      /// </summary>
+      private bool OnWorkerThread(Delegate method, params object[] args)
+      {
+         if (!this.InvokeRequired)
+            return false;
+
+         this.BeginInvoke(method, args);
+         return true;
       }
 
       private void InitializeComponent()

@@ -20,13 +20,6 @@ namespace Universal_Camera_Controller
 
       public void WriteLog(string logText)
       {
-         // The CNV jobs log from their worker threads.
-         if (this.InvokeRequired)
-         {
-            this.BeginInvoke(new Action<string>(WriteLog), logText);
-            return;
-         }
-
          this.logTextBox.AppendText(logText + "\r\n");
       }
 
