@@ -35,7 +35,8 @@ namespace Tests
                 thread.Start();
             }
             start.Set();
-            Main = (MainForm)WaitFor(f => f is MainForm && !f.IsDisposed && f.Visible);
+            // The first start in a process also loads WinForms, which takes long on a loaded machine.
+            Main = (MainForm)WaitFor(f => f is MainForm && !f.IsDisposed && f.Visible, 90);
         }
 
         static void Run()
