@@ -124,6 +124,24 @@ namespace Tests
             return Field<T>(Field<Camera>(Main, "camera"), name);
         }
 
+        /// <summary>Whether a check box or radio button of the pane is checked.</summary>
+        public bool Checked(string name)
+        {
+            return Do(() => Pane<ButtonBase>(name) is CheckBox ? Pane<CheckBox>(name).Checked : Pane<RadioButton>(name).Checked);
+        }
+
+        public int Value(string name)
+        {
+            return Do(() => Pane<TrackBar>(name).Value);
+        }
+
+        /// <summary>Opens the Status category, then the given one again.</summary>
+        public void Reopen(string button)
+        {
+            Button("statusButton");
+            Button(button);
+        }
+
         /// <summary>Clicks a control as the user does (a check box or radio button changes first).</summary>
         public IAsyncResult UserClick(Control control, bool wait = true)
         {

@@ -28,22 +28,6 @@ namespace Tests
             return app;
         }
 
-        static bool Checked(App app, string name)
-        {
-            return app.Do(() => app.Pane<ButtonBase>(name) is CheckBox ? app.Pane<CheckBox>(name).Checked : app.Pane<RadioButton>(name).Checked);
-        }
-
-        static int Value(App app, string name)
-        {
-            return app.Do(() => app.Pane<TrackBar>(name).Value);
-        }
-
-        static void Reopen(App app, string button)
-        {
-            app.Button("statusButton");
-            app.Button(button);
-        }
-
         static void ClickAndChoose(App app, string button, string title, string path)
         {
             IAsyncResult click = app.UserClick(app.Pane<Button>(button), false);
@@ -103,29 +87,29 @@ namespace Tests
                 app.UserClick(app.Pane<CheckBox>("histogramCheckBox"));
                 app.Enter(app.Pane<TextBox>("histogramPlateauTextBox"), "77");
                 app.UserClick(app.Pane<CheckBox>("gammaCheckBox"));
-                Reopen(app, "imageButton");
+                app.Reopen("imageButton");
 
-                Assert.False(Checked(app, "agcContrastCheckBox"), "agcContrastCheckBox");
-                Assert.Equal(1000, Value(app, "agcContrastTrackBar"));
-                Assert.Equal(-20, Value(app, "agcBrightnessTrackBar"));
-                Assert.Equal(300, Value(app, "exposureTrackBar"));
-                Assert.True(Checked(app, "cameraLinkLowLightButton"), "cameraLinkLowLightButton");
-                Assert.True(Checked(app, "resolution640Button"), "resolution640Button");
-                Assert.Equal(5, Value(app, "noiseSuppTrackBar"));
-                Assert.True(Checked(app, "noiseSuppCheckBox"), "noiseSuppCheckBox");
-                Assert.True(Checked(app, "histogramCheckBox"), "histogramCheckBox");
+                Assert.False(app.Checked("agcContrastCheckBox"), "agcContrastCheckBox");
+                Assert.Equal(1000, app.Value("agcContrastTrackBar"));
+                Assert.Equal(-20, app.Value("agcBrightnessTrackBar"));
+                Assert.Equal(300, app.Value("exposureTrackBar"));
+                Assert.True(app.Checked("cameraLinkLowLightButton"), "cameraLinkLowLightButton");
+                Assert.True(app.Checked("resolution640Button"), "resolution640Button");
+                Assert.Equal(5, app.Value("noiseSuppTrackBar"));
+                Assert.True(app.Checked("noiseSuppCheckBox"), "noiseSuppCheckBox");
+                Assert.True(app.Checked("histogramCheckBox"), "histogramCheckBox");
                 Assert.Equal("77", app.Do(() => app.Pane<TextBox>("histogramPlateauTextBox").Text));
-                Assert.True(Checked(app, "gammaCheckBox"), "gammaCheckBox");
+                Assert.True(app.Checked("gammaCheckBox"), "gammaCheckBox");
 
                 app.UserClick(app.Pane<RadioButton>("binningAveragedButton"));
                 app.UserClick(app.Pane<CheckBox>("invertCheckBox"));
                 app.UserClick(app.Pane<CheckBox>("revertCheckBox"));
-                Reopen(app, "imageButton");
+                app.Reopen("imageButton");
 
-                Assert.True(Checked(app, "binningAveragedButton"), "binningAveragedButton");
-                Assert.True(Checked(app, "resolution1280Button"), "resolution1280Button");
-                Assert.True(Checked(app, "invertCheckBox"), "invertCheckBox");
-                Assert.True(Checked(app, "revertCheckBox"), "revertCheckBox");
+                Assert.True(app.Checked("binningAveragedButton"), "binningAveragedButton");
+                Assert.True(app.Checked("resolution1280Button"), "resolution1280Button");
+                Assert.True(app.Checked("invertCheckBox"), "invertCheckBox");
+                Assert.True(app.Checked("revertCheckBox"), "revertCheckBox");
             }
         }
 
@@ -140,11 +124,11 @@ namespace Tests
                 app.UserClick(app.Pane<RadioButton>("colorBalanceManualButton"));
                 app.UserClick(app.Pane<CheckBox>("colorEnhancementCheckBox"));
                 app.Slide(app.Pane<TrackBar>("colorEnhancementTrackBar"), 100);
-                Reopen(app, "imageButton");
+                app.Reopen("imageButton");
 
-                Assert.True(Checked(app, "colorBalanceManualButton"), "colorBalanceManualButton");
-                Assert.True(Checked(app, "colorEnhancementCheckBox"), "colorEnhancementCheckBox");
-                Assert.Equal(100, Value(app, "colorEnhancementTrackBar"));
+                Assert.True(app.Checked("colorBalanceManualButton"), "colorBalanceManualButton");
+                Assert.True(app.Checked("colorEnhancementCheckBox"), "colorEnhancementCheckBox");
+                Assert.Equal(100, app.Value("colorEnhancementTrackBar"));
             }
         }
 
@@ -161,12 +145,12 @@ namespace Tests
                 app.AnswerMessageBox(app.UserClick(app.Pane<Button>("darkCurrentButton"), false), "lens cover is in place");
                 app.UserClick(app.Pane<Button>("darkCurrentSaveButton"));
                 app.UserClick(app.Pane<RadioButton>("triggeringExternalButton"));
-                Reopen(app, "configButton");
+                app.Reopen("configButton");
 
                 Assert.Equal("Connected on " + Port, app.Status());
-                Assert.False(Checked(app, "nucEnableCheckBox"), "nucEnableCheckBox");
-                Assert.True(Checked(app, "darkCurrentCheckBox"), "darkCurrentCheckBox");
-                Assert.True(Checked(app, "triggeringExternalButton"), "triggeringExternalButton");
+                Assert.False(app.Checked("nucEnableCheckBox"), "nucEnableCheckBox");
+                Assert.True(app.Checked("darkCurrentCheckBox"), "darkCurrentCheckBox");
+                Assert.True(app.Checked("triggeringExternalButton"), "triggeringExternalButton");
             }
         }
 
@@ -198,10 +182,10 @@ namespace Tests
             {
                 app.Button("configButton");
                 ClickAndChoose(app, "initializeButton", "Select file for camera initialization", table);
-                Reopen(app, "configButton");
+                app.Reopen("configButton");
 
-                Assert.True(Checked(app, "triggeringFixedWidthButton"), "triggeringFixedWidthButton");
-                Assert.True(Checked(app, "darkCurrentCheckBox"), "darkCurrentCheckBox");
+                Assert.True(app.Checked("triggeringFixedWidthButton"), "triggeringFixedWidthButton");
+                Assert.True(app.Checked("darkCurrentCheckBox"), "darkCurrentCheckBox");
             }
         }
 

@@ -125,17 +125,16 @@ namespace Tests
                 app.UserClick(app.Pane<RadioButton>("zoom2XButton"));
                 app.UserClick(app.Pane<CheckBox>("contrastCheckBox"));
 
-                app.Button("statusButton");
-                app.Button("imageButton");
+                app.Reopen("imageButton");
 
-                Assert.Equal(-3, app.Do(() => app.Pane<TrackBar>("brightnessTrackBar").Value));
-                Assert.Equal(40, app.Do(() => app.Pane<TrackBar>("contrastTrackBar").Value));
-                Assert.True(app.Do(() => app.Pane<CheckBox>("contrastCheckBox").Checked));
-                Assert.Equal(10, app.Do(() => app.Pane<TrackBar>("exposureTrackBar").Value));
-                Assert.Equal(4, app.Do(() => app.Pane<TrackBar>("noiseSuppTrackBar").Value));
-                Assert.True(app.Do(() => app.Pane<RadioButton>("gainLowRadioButton").Checked));
-                Assert.True(app.Do(() => app.Pane<RadioButton>("testPatternOnButton").Checked));
-                Assert.True(app.Do(() => app.Pane<RadioButton>("zoom2XButton").Checked));
+                Assert.Equal(-3, app.Value("brightnessTrackBar"));
+                Assert.Equal(40, app.Value("contrastTrackBar"));
+                Assert.True(app.Checked("contrastCheckBox"));
+                Assert.Equal(10, app.Value("exposureTrackBar"));
+                Assert.Equal(4, app.Value("noiseSuppTrackBar"));
+                Assert.True(app.Checked("gainLowRadioButton"));
+                Assert.True(app.Checked("testPatternOnButton"));
+                Assert.True(app.Checked("zoom2XButton"));
             }
         }
 
@@ -152,12 +151,11 @@ namespace Tests
                 app.UserClick(app.Pane<RadioButton>("outputNTSCButton"));
                 app.UserClick(app.Pane<CheckBox>("readoutInvertCheckBox"));
 
-                app.Button("statusButton");
-                app.Button("configButton");
+                app.Reopen("configButton");
 
-                Assert.True(app.Do(() => app.Pane<RadioButton>("coolingOnButton").Checked));
-                Assert.True(app.Do(() => app.Pane<RadioButton>("outputNTSCButton").Checked));
-                Assert.True(app.Do(() => app.Pane<CheckBox>("readoutInvertCheckBox").Checked));
+                Assert.True(app.Checked("coolingOnButton"));
+                Assert.True(app.Checked("outputNTSCButton"));
+                Assert.True(app.Checked("readoutInvertCheckBox"));
             }
         }
 
