@@ -98,10 +98,9 @@ namespace Tests
                 IAsyncResult click = app.Click(false, () => App.Field<ToolStripMenuItem>(app.Main, "logoItem").PerformClick());
                 Form about = App.WaitFor(f => f is About);
                 string text = (string)about.Invoke(new Func<string>(() => App.Field<Label>(about, "aboutLabel").Text));
-                Assert.Contains("Universal Camera Controller", text);
-                Assert.Contains("1.96.7.0", text);
                 about.Invoke(new Action(about.Close));
                 app.Main.EndInvoke(click);
+                Assert.Equal("Universal Camera Controller\r\nVersion 1.96.7.0", text);
             }
         }
 
