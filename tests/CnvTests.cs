@@ -163,13 +163,13 @@ namespace Tests
             using (App app = Start(1))
             {
                 app.Button("configButton");
-                app.UserClick(app.Pane<RadioButton>("reprogramClockBoardButton"));
+                app.UserClick(app.Do(() => app.Pane<GroupBox>("reprogramGroup").Controls["reprogramIOBoardButton"]));
                 ClickAndChoose(app, "reprogramButton", "Select file for reprogramming", file);
 
                 Assert.False(app.Do(() => Application.OpenForms.OfType<Progress>().Any()));
                 string log = app.LogText();
                 Assert.Contains("Sending command 61 9E 00 00 40 01", log);
-                Assert.Contains("Sending command 61 9E 00 01 00 00", log);
+                Assert.Contains("Sending command 61 9E 00 04 00 00", log);
             }
         }
 

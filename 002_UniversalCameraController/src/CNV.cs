@@ -1344,6 +1344,7 @@ namespace Universal_Camera_Controller
                 this.reprogramGroup.Controls.Add(this.reprogramButton);
                 this.reprogramGroup.Controls.Add(this.reprogramClockBoardButton);
                 this.reprogramGroup.Controls.Add(this.reprogramSensorBoardButton);
+                this.reprogramGroup.Controls.Add(this.reprogramIOBoardButton);
                 this.reprogramGroup.ForeColor = System.Drawing.Color.Black;
                 this.reprogramGroup.Location = new System.Drawing.Point(12, 146);
                 this.reprogramGroup.Name = "reprogramGroup";
