@@ -125,6 +125,8 @@ namespace Tests
         public void RestoresTheCameraFromAFileForItsSerialOnly()
         {
             SetSerial(500);
+            Assert.Contains("There is no restore file (*.bin)", Run("R\nQ\n"));
+
             byte[] file = new byte[3934211];
             for (int i = 3; i < file.Length; i++)
                 file[i] = (byte)(i * 7);

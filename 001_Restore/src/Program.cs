@@ -303,12 +303,14 @@ namespace Restore
                 IText = Console.ReadLine();
                 if (IText == "y" || IText == "Y")
                 {
-                    Console.WriteLine("Enter serial number");
-                    IText = Console.ReadLine();
-                    // Convert.ToInt32 throws on non-numeric input. Only the low 24 bits are
-                    // written, so e.g. 16777216 is stored as 0 while the console reports the typed
-                    // value.
-                    CamSer = Convert.ToInt32(IText);
+                    // The number is asked for again until it reads as one. Only the low 24 bits
+                    // are written, so e.g. 16777216 is stored as 0 while the console reports the
+                    // typed value.
+                    do
+                    {
+                        Console.WriteLine("Enter serial number");
+                        IText = Console.ReadLine();
+                    } while (!int.TryParse(IText, out CamSer));
                     Console.WriteLine("Writing serial number {0} to camera...", CamSer);
                     //Write serial number
                     SerBuffer1[0] = 0x3A;
@@ -592,8 +594,13 @@ namespace Restore
                     DirectoryInfo DirInfo = new DirectoryInfo(path);
                     // Takes the first *.bin file found next to the executable, whatever its name.
                     // If several exist, the chosen one depends on directory enumeration order. If
-                    // none exist, info[0] throws.
+                    // none exist, the main menu is shown again.
                     FileInfo[] info = DirInfo.GetFiles("*.bin");
+                    if (info.Length == 0)
+                    {
+                        Console.WriteLine("There is no restore file (*.bin) in the same directory as this application.");
+                        continue;
+                    }
                     Stream SFile = new FileStream(info[0].FullName, FileMode.Open);
                     BinaryReader Bfile;
                     try

@@ -145,6 +145,7 @@ namespace Restore
 			
 			if (r < 0)
 			{
+				Disconnect();
 				return false;
 			}
 
