@@ -87,6 +87,7 @@ namespace Tests
                 app.UserClick(app.Pane<CheckBox>("histogramCheckBox"));
                 app.Enter(app.Pane<TextBox>("histogramPlateauTextBox"), "77");
                 app.UserClick(app.Pane<CheckBox>("gammaCheckBox"));
+                app.UserClick(app.Pane<CheckBox>("invertCheckBox"));
                 app.Reopen("imageButton");
 
                 Assert.False(app.Checked("agcContrastCheckBox"), "agcContrastCheckBox");
@@ -100,9 +101,9 @@ namespace Tests
                 Assert.True(app.Checked("histogramCheckBox"), "histogramCheckBox");
                 Assert.Equal("77", app.Do(() => app.Pane<TextBox>("histogramPlateauTextBox").Text));
                 Assert.True(app.Checked("gammaCheckBox"), "gammaCheckBox");
+                Assert.True(app.Checked("invertCheckBox"), "invertCheckBox in 640 x 480");
 
                 app.UserClick(app.Pane<RadioButton>("binningAveragedButton"));
-                app.UserClick(app.Pane<CheckBox>("invertCheckBox"));
                 app.UserClick(app.Pane<CheckBox>("revertCheckBox"));
                 app.Reopen("imageButton");
 
@@ -151,7 +152,37 @@ namespace Tests
                 Assert.False(app.Checked("nucEnableCheckBox"), "nucEnableCheckBox");
                 Assert.True(app.Checked("darkCurrentCheckBox"), "darkCurrentCheckBox");
                 Assert.True(app.Checked("triggeringExternalButton"), "triggeringExternalButton");
+
+                // A camera that stops answering while saving is disconnected.
+                standIn.Unplug(1);
+                app.AnswerMessageBox(app.UserClick(app.Pane<Button>("darkCurrentSaveButton"), false), "Dark current save failed");
+                Assert.Equal("Not Connected ", app.Status());
+                File.Delete(Path.Combine(standIn.Folder, "port01.unplugged"));
+                app.Connect(Port);
+                app.Button("configButton");
+                standIn.Unplug(1);
+                app.AnswerMessageBox(app.UserClick(app.Pane<Button>("nucSaveButton"), false), "Flat field save failed");
+                Assert.Equal("Not Connected ", app.Status());
             }
+        }
+
+        [Fact]
+        public void TheCommandDialogSendsATypedCommand()
+        {
+            string history = Path.Combine(Application.StartupPath, "CNV_Camera_Controller_savedcommands.jdt");
+            File.Delete(history);
+            using (App app = Start(2))
+            {
+                app.Menu("View", "Command Dialog");
+                TextBox text = app.Pane<TextBox>("commandTextBox");
+                app.Enter(text, "zz");
+                app.Enter(text, "75");
+                app.Enter(text, "FD");
+                Assert.Equal("FD 12 34 00 56", app.Do(() => text.Text));
+                app.Menu("View", "Command Dialog");
+            }
+            Assert.Equal("FD", File.ReadAllText(history));
+            File.Delete(history);
         }
 
         [Fact]
@@ -164,12 +195,15 @@ namespace Tests
             {
                 app.Button("configButton");
                 app.UserClick(app.Do(() => app.Pane<GroupBox>("reprogramGroup").Controls["reprogramIOBoardButton"]));
-                ClickAndChoose(app, "reprogramButton", "Select file for reprogramming", file);
+                IAsyncResult click = app.UserClick(app.Pane<Button>("reprogramButton"), false);
+                App.ChooseFile("Select file for reprogramming", file);
+                // The file ends in block 2: the error is shown and nothing is stored.
+                app.AnswerMessageBox(click, "Error, ");
 
                 Assert.False(app.Do(() => Application.OpenForms.OfType<Progress>().Any()));
                 string log = app.LogText();
                 Assert.Contains("Sending command 61 9E 00 00 40 01", log);
-                Assert.Contains("Sending command 61 9E 00 04 00 00", log);
+                Assert.DoesNotContain("Sending command 61 9E 00 04 00 00", log);
             }
         }
 

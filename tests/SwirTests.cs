@@ -86,9 +86,17 @@ namespace Tests
                 TextBox text = app.Pane<TextBox>("commandTextBox");
                 app.Enter(text, "04");
                 Assert.Equal("04 27 ", app.Do(() => text.Text));
+                app.Enter(text, "");
+                app.Enter(text, "4");
+                Assert.Equal("04 27 ", app.Do(() => text.Text));
+                // An EPROM write of the serial number's low byte, 0x2A.
+                app.Enter(text, "3A 58 90 E0 90 2A 91");
 
                 app.Menu("View", "Command Dialog");
-                Assert.Equal("04", File.ReadAllText(history));
+                Assert.Equal("3A 58 90 E0 90 2A 91\r\n4\r\n04", File.ReadAllText(history));
+                app.Button("statusButton");
+                Assert.Equal("Serial Number: 42", app.Do(() => app.Pane<Label>("serialNumberText").Text));
+                Assert.False(app.Do(() => { app.Main.Close(); return Application.OpenForms["Command"] != null; }));
             }
             File.Delete(history);
         }
@@ -135,6 +143,15 @@ namespace Tests
                 Assert.True(app.Checked("gainLowRadioButton"));
                 Assert.True(app.Checked("testPatternOnButton"));
                 Assert.True(app.Checked("zoom2XButton"));
+
+                // A second On keeps the NUC state saved by the first, which Off puts back.
+                app.UserClick(app.Pane<RadioButton>("testPatternOffButton"));
+                app.UserClick(app.Pane<CheckBox>("brightnessCheckBox"));
+                app.UserClick(app.Pane<RadioButton>("testPatternOnButton"));
+                app.UserClick(app.Pane<RadioButton>("testPatternOnButton"));
+                app.UserClick(app.Pane<RadioButton>("testPatternOffButton"));
+                app.Reopen("imageButton");
+                Assert.True(app.Checked("brightnessCheckBox"));
             }
         }
 
@@ -147,6 +164,10 @@ namespace Tests
                 app.Connect(Port);
                 app.Button("configButton");
                 Assert.True(OnPane(app, "randomPhaseGroup"));
+                System.Drawing.Image pressed = app.Do(() => App.Field<Button>(app.Main, "configButton").Image);
+                app.Button("statusButton");
+                Assert.NotSame(pressed, app.Do(() => App.Field<Button>(app.Main, "configButton").Image));
+                app.Button("configButton");
                 app.UserClick(app.Pane<RadioButton>("coolingOnButton"));
                 app.UserClick(app.Pane<RadioButton>("outputNTSCButton"));
                 app.UserClick(app.Pane<CheckBox>("readoutInvertCheckBox"));

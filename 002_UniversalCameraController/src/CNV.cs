@@ -156,7 +156,7 @@ namespace Universal_Camera_Controller
         UInt32 register7B;
         UInt32 register7D;
         UInt32 register7E;
-        bool color = false, invert = false;
+        bool color = false, invert = false, reprogrammed = false;
         int status;
         DateTime timeNow;
 
@@ -414,8 +414,7 @@ namespace Universal_Camera_Controller
         /// Parses the text box as hex with spaces removed: the first two digits are the command,
         /// the rest are the data for a write. Example: "75 0000 1000" sends command 0x75 with data
         /// 0x00001000. A command with bit 7 set is a read, and the text box is replaced with the
-        /// command and the four data bytes read back. Text that is not valid hex throws from
-        /// byte.Parse or UInt32.Parse.
+        /// command and the four data bytes read back. Text that is not valid hex sends nothing.
         /// </summary>
         private void SendCommand()
         {
@@ -431,7 +430,8 @@ namespace Universal_Camera_Controller
             byte command = 0;
             UInt32 data = 0;
 
-            command = Convert.ToByte(byte.Parse(temp3, System.Globalization.NumberStyles.HexNumber));
+            if (!byte.TryParse(temp3, System.Globalization.NumberStyles.HexNumber, null, out command))
+                return;
 
             if ((command & 0x80) == 0x80)
             {
@@ -441,9 +441,10 @@ namespace Universal_Camera_Controller
             else
             {
                 // For a write, the data part must be 1 to 8 hex digits; an empty remainder or more
-                // than 32 bits throws.
-                string temp4 = temp.Remove(0, 2);
-                data = Convert.ToUInt32(UInt32.Parse(temp4, System.Globalization.NumberStyles.HexNumber));
+                // than 32 bits sends nothing.
+                string temp4 = temp.Substring(temp3.Length);
+                if (!UInt32.TryParse(temp4, System.Globalization.NumberStyles.HexNumber, null, out data))
+                    return;
                 Write(command, data);
             }
 
@@ -507,7 +508,7 @@ namespace Universal_Camera_Controller
                 if (noiseSuppCheckBox.Checked)
                     UpdateNoiseSuppression();
             }
-            if ((currentPane == "NUC") && (parentForm.permissionLevel > 1))
+            if ((currentPane == "NUC") && (parentForm.permissionLevel > 0))
                 UpdateDarkCurrent();
 
             return true;
@@ -2247,8 +2248,8 @@ namespace Universal_Camera_Controller
         /// <summary>
         /// Stores the flat-field data. Bit 14 of 0x71 is held on while 0x70 is driven through two
         /// store steps (bits 17 and 18). Each step waits for bit 2 of 0x70, then 0x70 and 0x71 are
-        /// restored and bit 14 is cleared. The wait loops have no limit, so a camera that never
-        /// sets bit 2 holds the UI thread.
+        /// restored and bit 14 is cleared. Each wait gives up after 6000 reads (at least a minute)
+        /// or a failed read, and the connection is dropped.
         /// </summary>
         private void nucSaveButton_Click(object sender, EventArgs e)
         {
@@ -2272,8 +2273,15 @@ namespace Universal_Camera_Controller
 
             // wait for save dark to complete
             UInt32 temp = 0x0;
-            while ((temp & 0x0004) != 0x0004)
-                Read(0x70, ref temp);
+            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
+            {
+                if ((i >= 6000) || !Read(0x70, ref temp))
+                {
+                    MessageBox.Show("Flat field save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
+                    parentForm.LostConnection();
+                    return;
+                }
+            }
             
             register70 &= 0xFFF1FFFF;
             register70 = 0x0000010D;
@@ -2286,8 +2294,15 @@ namespace Universal_Camera_Controller
 
             // wait for save dark to complete
             temp = 0x0;
-            while ((temp & 0x0004) != 0x0004)
-                Read(0x70, ref temp);
+            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
+            {
+                if ((i >= 6000) || !Read(0x70, ref temp))
+                {
+                    MessageBox.Show("Flat field save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
+                    parentForm.LostConnection();
+                    return;
+                }
+            }
 
             // clear save dark
             register70 &= 0xFFF1FFFF;
@@ -2534,13 +2549,13 @@ namespace Universal_Camera_Controller
         private void invertCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             invert = invertCheckBox.Checked;
-            ChangeResolution();
+            ChangeResolution(!resolution640Button.Checked);
             UpdateOrientation();
         }
 
         /// <summary>
         /// The bit is only changed in the cached 0x70. ChangeResolution then writes it to the
-        /// camera, but only in the 1280 mode it is called with.
+        /// camera, in the resolution that is shown.
         /// </summary>
         private void revertCheckBox_CheckedChanged(object sender, EventArgs e)
         {
@@ -2552,7 +2567,7 @@ namespace Universal_Camera_Controller
             {
                 register70 &= ~0x1000u;
             }
-            ChangeResolution();
+            ChangeResolution(!resolution640Button.Checked);
             UpdateOrientation();
         }
         #endregion Orientation
@@ -2743,7 +2758,8 @@ namespace Universal_Camera_Controller
 
         /// <summary>
         /// Stores the dark current data. Bit 14 of 0x71 is held while bits 17 and 19 of 0x70
-        /// request the store. The wait for bit 2 of 0x70 has no limit.
+        /// request the store. The wait for bit 2 of 0x70 gives up after 6000 reads (at least a
+        /// minute) or a failed read, and the connection is dropped.
         /// </summary>
         private void darkCurrentSaveButton_Click(object sender, EventArgs e)
         {
@@ -2759,8 +2775,15 @@ namespace Universal_Camera_Controller
             Write(0x70, register70);
 
             UInt32 temp = 0x0;
-            while ((temp & 0x0004) != 0x0004)
-                Read(0x70, ref temp);
+            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
+            {
+                if ((i >= 6000) || !Read(0x70, ref temp))
+                {
+                    MessageBox.Show("Dark current save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
+                    parentForm.LostConnection();
+                    return;
+                }
+            }
 
             // 0xFFF1FFFF clears bits 17 to 19, the store request bits.
             register70 &= 0xFFF1FFFF;
@@ -2828,9 +2851,9 @@ namespace Universal_Camera_Controller
         /// <summary>
         /// Reprogramming runs in two phases, each with its own modal progress dialog. First the
         /// file is streamed with bit 27 of 0x70 set and the serial link switched to the other baud
-        /// rate. Then the link is set back and the selected board is told to store the image in
-        /// non-volatile memory. ShowDialog blocks until StopWork closes the dialog, which keeps the
-        /// steps in order.
+        /// rate. Then the link is set back and, if every block went through, the selected board is
+        /// told to store the image in non-volatile memory. ShowDialog blocks until StopWork closes
+        /// the dialog, which keeps the steps in order.
         /// </summary>
         private void reprogramButton_Click(object sender, EventArgs e)
         {
@@ -2876,6 +2899,13 @@ namespace Universal_Camera_Controller
 
             bgWorker.Dispose();
 
+            // A transfer that stopped part way is not stored.
+            if (!reprogrammed)
+            {
+                timer.Start();
+                return;
+            }
+
             progress = new Progress();
             progress.Text = "Saving to non-volatile memory...";
             progress.progressCancelButton.Visible = false;
@@ -2896,10 +2926,11 @@ namespace Universal_Camera_Controller
         /// 540 in block 580 are sent as zero, so the file supplies 579 x 2560 + 541 x 4 = 1,484,404
         /// bytes. Each block is opened with 0x61 = block number, filled through 0x62, and committed
         /// by writing the number again with bit 14 set. Bit 31 of 0x61 is then polled up to 1000
-        /// reads. The final write of 0 to 0x61 ends the transfer.
+        /// reads. The final write of 0 to 0x61 ends the transfer, and only then is reprogrammed set.
         /// </summary>
         private void ReprogramWorker(object sender, DoWorkEventArgs e)
         {
+            reprogrammed = false;
             try
             {
                 fileStream = new FileStream(e.Argument.ToString(), FileMode.Open);
@@ -2937,7 +2968,7 @@ namespace Universal_Camera_Controller
                     else
                     {
                         // BinaryReader.ReadByte throws at end of stream, so a shorter file ends
-                        // the worker with an exception.
+                        // the worker with an exception, which StopWork shows.
                         data = (UInt32)(binaryFile.ReadByte() << 24);
                         data += (UInt32)(binaryFile.ReadByte() << 16);
                         data += (UInt32)(binaryFile.ReadByte() << 8);
@@ -2988,10 +3019,13 @@ namespace Universal_Camera_Controller
                 MessageBox.Show("Write command failed.");
                 return;
             }
+            reprogrammed = true;
         }
 
         public void StopWork(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                MessageBox.Show(String.Format("Error, {0}", e.Error.Message));
             progress.Dispose();
             return;
         }
@@ -3034,7 +3068,7 @@ namespace Universal_Camera_Controller
 
         /// <summary>
         /// The store command picks the board by bit 16 (clock), 17 (sensor) or 18 (IO). The loop
-        /// polls 0x61 until bit 30 reports completion, with no limit.
+        /// polls 0x61 until bit 30 reports completion, up to 6000 reads (at least a minute).
         /// </summary>
         private void ReprogramSaveWorker(object sender, DoWorkEventArgs e)
         {
@@ -3049,9 +3083,19 @@ namespace Universal_Camera_Controller
 
             Write(0x61, command);
             UInt32 value = 0;
-            while ((value & 0x40000000) != 0x40000000)
+            for (int i = 0; (value & 0x40000000) != 0x40000000; i++)
             {
-                Read(0x61, ref value);
+                if (i >= 6000)
+                {
+                    MessageBox.Show("Reprogramming failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
+                    parentForm.LostConnection();
+                    return;
+                }
+                if (!Read(0x61, ref value))
+                {
+                    MessageBox.Show("Read command failed.");
+                    return;
+                }
             }
 
             return;

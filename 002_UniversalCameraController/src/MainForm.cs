@@ -489,35 +489,40 @@ namespace Universal_Camera_Controller
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledYellow;
                break;
-            // Flashes red and yellow three times at 300 ms each, blocking the calling thread for
-            // about 1.8 s, and ends on yellow "Busy". Like state 2, it leaves the Connect menu
-            // text unchanged.
+            // Flashes red and yellow three times at 300 ms each, repainting the status strip
+            // before each wait and blocking the calling thread for about 1.8 s, and ends on yellow
+            // "Busy". Like state 2, it leaves the Connect menu text unchanged.
             case 3:
                // This is for error situations
                this.statusLabel.ForeColor = Color.Red;
                this.statusLabel.Text = "Busy";
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledRed;
+               this.statusStrip.Refresh();
                Thread.Sleep(300);
                this.statusLabel.ForeColor = Color.Yellow;
                this.statusLabel.Text = "Busy";
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledYellow;
+               this.statusStrip.Refresh();
                Thread.Sleep(300);
                this.statusLabel.ForeColor = Color.Red;
                this.statusLabel.Text = "Busy";
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledRed;
+               this.statusStrip.Refresh();
                Thread.Sleep(300);
                this.statusLabel.ForeColor = Color.Yellow;
                this.statusLabel.Text = "Busy";
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledYellow;
+               this.statusStrip.Refresh();
                Thread.Sleep(300);
                this.statusLabel.ForeColor = Color.Red;
                this.statusLabel.Text = "Busy";
                this.portLabel.Text = "on " + this.connectedPort;
                this.statusLabel.Image = Universal_Camera_Controller.Properties.Resources.ledRed;
+               this.statusStrip.Refresh();
                Thread.Sleep(300);
                this.statusLabel.ForeColor = Color.Yellow;
                this.statusLabel.Text = "Busy";
@@ -566,7 +571,8 @@ namespace Universal_Camera_Controller
             this.ToggleLog();
          }
 
-         if (this.camera != null)
+         // CommandDialog opens the dialog when none is open, so it is called only to close one.
+         if (this.camera != null && Application.OpenForms["Command"] != null)
          {
             this.camera.CommandDialog();
          }

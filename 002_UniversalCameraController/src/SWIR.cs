@@ -310,28 +310,30 @@ namespace Universal_Camera_Controller
 
             // convert to a byte array
             command = command.Replace(" ", "");
-            // The byte count is one more than the number of hex pairs, because the complement byte
-            // is inserted after the opcode. Typing "56 03" gives snt = 3 and sends 56 A9 03.
-            int snt = (command.Length / 2) + 1;
+            // The byte count is one more than the number of hex pairs (an odd trailing digit
+            // counting as one), because the complement byte is inserted after the opcode. Typing
+            // "56 03" gives snt = 3 and sends 56 A9 03.
+            int snt = ((command.Length + 1) / 2) + 1;
             byte[] rdata = new byte[snt];
             int kj = 0;
-            // The text must be whole hex pairs. Byte.Parse throws on an empty string or a non-hex
-            // character, and an odd trailing digit is parsed as a byte by itself.
+            // The text must be whole hex pairs. An empty string or a non-hex character sends
+            // nothing, and an odd trailing digit is parsed as a byte by itself.
             for (int k = 0; k < snt; k++)
             {
                 string tempCommand = command;
                 if (k > 0)
                 {
-                    // From k = 2 on, the earlier pairs are removed one at a time (kj counts them),
-                    // so the next unread pair ends up at the start of tempCommand.
-                    tempCommand = tempCommand.Remove(kj * 2, 2);
+                    // From k = 2 on, all earlier pairs are removed (kj + 1 of them), so the next
+                    // unread pair ends up at the start of tempCommand.
+                    tempCommand = tempCommand.Remove(0, (kj + 1) * 2);
                     kj = kj + 1;
                 }
                 if (tempCommand.Length > 2)
                 {
                     tempCommand = tempCommand.Remove(2);
                 }
-                rdata[k] = Convert.ToByte((Byte.Parse(tempCommand, System.Globalization.NumberStyles.HexNumber)));
+                if (!Byte.TryParse(tempCommand, System.Globalization.NumberStyles.HexNumber, null, out rdata[k]))
+                    return;
                 if (k == 0)
                 {
                     // k is advanced past slot 1 here, which holds the complement. The pair after
@@ -2652,8 +2654,9 @@ namespace Universal_Camera_Controller
                 Read(state);
 
                 // The 0x42 reply is kept so that turning the pattern off can write it back. -1
-                // means nothing is saved.
-                saveNUCState = state[1];
+                // means nothing is saved; a state already saved is kept, as 0x42 is zero by now.
+                if (saveNUCState < 0)
+                    saveNUCState = state[1];
                 command[0] = 0x52;
                 command[1] = (byte)~command[0];
                 // The NUC register is written as zero before the pattern is turned on, so the
@@ -2817,9 +2820,14 @@ namespace Universal_Camera_Controller
 
             string pp = Application.StartupPath;
             DirectoryInfo di = new DirectoryInfo(@pp);
-            // Only the first *.bin file in the startup folder is used. If there is none, fi[0]
-            // throws before any data is sent.
+            // Only the first *.bin file in the startup folder is used. If there is none, nothing
+            // more is sent and polling starts again.
             FileInfo[] fi = di.GetFiles("*.bin");
+            if (fi.Length == 0)
+            {
+                timer.Start();
+                return;
+            }
 
             Stream fs = new FileStream(fi[0].FullName, FileMode.Open);
             BinaryReader file;
@@ -2876,7 +2884,7 @@ namespace Universal_Camera_Controller
                             dummy = dummy + 1;
                         }
 
-                        if (SerialData.PureWrite(sendPackets, 2) == false)
+                        if (SerialData.PureWrite(sendPackets, 4) == false)
                             return;
                     }
                     if (SerialData.PureWrite(command, 1) == false)

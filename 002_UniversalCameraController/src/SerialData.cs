@@ -156,7 +156,11 @@ namespace Universal_Camera_Controller
                 // parameters: 2 - 19200 bps
                 res = clSetBaudRate(_serialRef, 2);
                 if (res < 0)
+                {
+                    // The port opened, so it is closed again and no later call uses it.
+                    Disconnect();
                     return false;
+                }
 
                 return true;
             }
