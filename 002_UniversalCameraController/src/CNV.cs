@@ -2246,10 +2246,29 @@ namespace Universal_Camera_Controller
         }
 
         /// <summary>
+        /// Waits for bit 2 of 0x70, which reports a store as done. After 6000 reads (at least a
+        /// minute) or a failed read the user is told, the connection is dropped and false is
+        /// returned.
+        /// </summary>
+        private bool WaitForStore(string job)
+        {
+            UInt32 temp = 0x0;
+            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
+            {
+                if ((i >= 6000) || !Read(0x70, ref temp))
+                {
+                    MessageBox.Show(job + " failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
+                    parentForm.LostConnection();
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Stores the flat-field data. Bit 14 of 0x71 is held on while 0x70 is driven through two
         /// store steps (bits 17 and 18). Each step waits for bit 2 of 0x70, then 0x70 and 0x71 are
-        /// restored and bit 14 is cleared. Each wait gives up after 6000 reads (at least a minute)
-        /// or a failed read, and the connection is dropped.
+        /// restored and bit 14 is cleared. Each wait is WaitForStore's.
         /// </summary>
         private void nucSaveButton_Click(object sender, EventArgs e)
         {
@@ -2272,16 +2291,8 @@ namespace Universal_Camera_Controller
             Write(0x70, register70);
 
             // wait for save dark to complete
-            UInt32 temp = 0x0;
-            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
-            {
-                if ((i >= 6000) || !Read(0x70, ref temp))
-                {
-                    MessageBox.Show("Flat field save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
-                    parentForm.LostConnection();
-                    return;
-                }
-            }
+            if (!WaitForStore("Flat field save"))
+                return;
             
             register70 &= 0xFFF1FFFF;
             register70 = 0x0000010D;
@@ -2293,16 +2304,8 @@ namespace Universal_Camera_Controller
             Write(0x70, register70);
 
             // wait for save dark to complete
-            temp = 0x0;
-            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
-            {
-                if ((i >= 6000) || !Read(0x70, ref temp))
-                {
-                    MessageBox.Show("Flat field save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
-                    parentForm.LostConnection();
-                    return;
-                }
-            }
+            if (!WaitForStore("Flat field save"))
+                return;
 
             // clear save dark
             register70 &= 0xFFF1FFFF;
@@ -2758,8 +2761,7 @@ namespace Universal_Camera_Controller
 
         /// <summary>
         /// Stores the dark current data. Bit 14 of 0x71 is held while bits 17 and 19 of 0x70
-        /// request the store. The wait for bit 2 of 0x70 gives up after 6000 reads (at least a
-        /// minute) or a failed read, and the connection is dropped.
+        /// request the store, and WaitForStore waits for bit 2 of 0x70.
         /// </summary>
         private void darkCurrentSaveButton_Click(object sender, EventArgs e)
         {
@@ -2774,16 +2776,8 @@ namespace Universal_Camera_Controller
             register70 |= 0xA0000;
             Write(0x70, register70);
 
-            UInt32 temp = 0x0;
-            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
-            {
-                if ((i >= 6000) || !Read(0x70, ref temp))
-                {
-                    MessageBox.Show("Dark current save failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
-                    parentForm.LostConnection();
-                    return;
-                }
-            }
+            if (!WaitForStore("Dark current save"))
+                return;
 
             // 0xFFF1FFFF clears bits 17 to 19, the store request bits.
             register70 &= 0xFFF1FFFF;
