@@ -35,8 +35,8 @@ namespace Restore
                     // camera.
                     byte[] SerBuffer = new byte[2] { (byte)'Z', (byte)'Z' };    //Send ZZ to camera
                     SerialData.PureWrite(SerBuffer, 2);                                  //without checksum
-                    SerBuffer[0] = (byte)0;
-                    SerBuffer[1] = (byte)255;   //-1
+                    SerBuffer[0] = 0;
+                    SerBuffer[1] = 255;   //-1
                     SerialData.Read(SerBuffer);
                     if (SerBuffer[1] == (byte)'S')
                     {
@@ -62,7 +62,7 @@ namespace Restore
             Console.WriteLine("Getting camera serial number...");
             int CamSer = 0;
             byte[] SerBuffer1 = new byte[2];
-            SerBuffer1[0] = (byte)0x3A;
+            SerBuffer1[0] = 0x3A;
             SerBuffer1[1] = 0xC5;
 
             if (!SerialData.Write(SerBuffer1, 2, 1))

@@ -60,7 +60,7 @@ namespace Restore
 			UInt32 i = 0;
 			foreach (string s in SerialPort.GetPortNames())
 			{
-				ports[i] = (string)s;
+				ports[i] = s;
 				i++;
 			}
 
@@ -78,9 +78,9 @@ namespace Restore
 				// nameBytes of 0 would wrap around as unsigned.
 				nameBytes = nameBytes - 1; //strip CR
 
-				char[] nameASCII = new char[(int)nameBytes];
+				char[] nameASCII = new char[nameBytes];
 				string msg = "";
-				for (int k = 0; k < (int)nameBytes; k++)
+				for (int k = 0; k < nameBytes; k++)
 				{
 					nameASCII[k] = Convert.ToChar(manName[k]);
 					msg = String.Concat(msg, nameASCII[k]);
@@ -105,7 +105,7 @@ namespace Restore
 			{
 				// The Camera Link baud rate is passed as a code value, not in bits per second,
 				// unlike the COM branch.
-				clSetBaudRate(_serialRef, (UInt32)16);
+				clSetBaudRate(_serialRef, 16);
 			}
 		}
 		public static bool Connect(string port)
@@ -141,7 +141,7 @@ namespace Restore
 				return false;
 			}
 			
-			r = clSetBaudRate(_serialRef, (UInt32)2);
+			r = clSetBaudRate(_serialRef, 2);
 			
 			if (r < 0)
 			{
@@ -209,7 +209,7 @@ namespace Restore
 
 				UInt32 cNumBytes = (UInt32)buffsize;
 
-				if (clSerialWrite(_serialRef, response, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialWrite(_serialRef, response, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
@@ -219,7 +219,7 @@ namespace Restore
 
 				cNumBytes = (UInt32)buffsize;
 
-				if (clSerialRead(_serialRef, response, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialRead(_serialRef, response, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
@@ -257,8 +257,7 @@ namespace Restore
 			{
 				UInt32 cNumBytes = (UInt32)buffsize;
 				
-				cNumBytes = (UInt32)buffsize;
-				if (clSerialRead(_serialRef, response, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialRead(_serialRef, response, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
@@ -301,7 +300,7 @@ namespace Restore
 
 				UInt32 cNumBytes = (UInt32)dbc; 
 				
-				if (clSerialWrite(_serialRef, command, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialWrite(_serialRef, command, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
@@ -310,7 +309,7 @@ namespace Restore
 
 				cNumBytes = (UInt32)readDbc;
 
-				if (clSerialRead(_serialRef, command, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialRead(_serialRef, command, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
@@ -338,7 +337,7 @@ namespace Restore
 
 				UInt32 cNumBytes = (UInt32)dbc;
 				
-				if (clSerialWrite(_serialRef, command, ref cNumBytes, (UInt32)1500) < 0)
+				if (clSerialWrite(_serialRef, command, ref cNumBytes, 1500) < 0)
 				{
 					return false;
 				}
