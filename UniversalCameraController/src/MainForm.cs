@@ -211,11 +211,11 @@ namespace Universal_Camera_Controller
          view.DropDownItems.Add(setting);
 
          this.advanced = new ToolStripMenuItem("Advanced", null, new EventHandler(advanced_Click));
-         this.advanced.ShortcutKeys = ((Keys)(((Keys.Control | Keys.Shift) | Keys.M)));
+         this.advanced.ShortcutKeys = Keys.Control | Keys.Shift | Keys.M;
          view.DropDownItems.Add(advanced);
 
          this.command = new ToolStripMenuItem("Command Dialog", null, new EventHandler(command_Click));
-         this.command.ShortcutKeys = ((Keys)(((Keys.Control | Keys.Shift) | Keys.C)));
+         this.command.ShortcutKeys = Keys.Control | Keys.Shift | Keys.C;
          view.DropDownItems.Add(this.command);
 
          this.mainMenu.Items.Insert(0, view);
@@ -871,7 +871,7 @@ namespace Universal_Camera_Controller
 
       private void InitializeComponent()
       {
-          ComponentResourceManager ComponentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
+          ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
           this.mainMenu = new System.Windows.Forms.MenuStrip();
           this.statusStrip = new System.Windows.Forms.StatusStrip();
           this.portLabel = new System.Windows.Forms.ToolStripStatusLabel();
@@ -1036,7 +1036,7 @@ namespace Universal_Camera_Controller
           this.Controls.Add(this.splitContainer1);
           this.Controls.Add(this.statusStrip);
           this.Controls.Add(this.mainMenu);
-          this.Icon = ((System.Drawing.Icon)(ComponentResourceManager.GetObject("$this.Icon")));
+          this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
           this.MainMenuStrip = this.mainMenu;
           this.MaximizeBox = false;
           this.Name = "MainForm";

@@ -43,7 +43,7 @@ namespace Universal_Camera_Controller
         // Framegrabber methods
 
         // Retrieve number of serial ports on the computer, COM and CameraLink
-        // srlPorts array items will correspond to SerialPort.GetPortNames() array items
+        // ports array items will correspond to SerialPort.GetPortNames() array items
         public static int GetSerialPorts(string[] ports)
         {
             int i;
@@ -94,14 +94,14 @@ namespace Universal_Camera_Controller
                 // Remove last byte
                 nameBytes -= 1;
 
-                char[] name1 = new char[nameBytes];
+                char[] nameASCII = new char[nameBytes];
                 string name = "";
 
                 // Name
                 for (int k = 0; k < nameBytes; k++)
                 {
-                    name1[k] = Convert.ToChar(manName[k]);
-                    name += name1[k];
+                    nameASCII[k] = Convert.ToChar(manName[k]);
+                    name += nameASCII[k];
                 }
 
                 // Connect parses this exact layout; the two-digit index must stay right after the
