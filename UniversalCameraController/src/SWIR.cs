@@ -222,7 +222,7 @@ namespace Universal_Camera_Controller
                 // The command is sent when the drop-down closes, so choosing a saved entry runs it
                 // at once. Closing the list without changing the selection sends the current entry
                 // again.
-                commandComboBox.DropDownClosed += new EventHandler(commandComboBox_SelectedIndexChanged);
+                commandComboBox.DropDownClosed += new EventHandler(commandComboBox_DropDownClosed);
 
                 // Fill combo box from file, if available
                 try
@@ -243,9 +243,8 @@ namespace Universal_Camera_Controller
                     sr.Close();
                     commandComboBox.SelectedIndex = 0;
                 }
-                catch (Exception e)
+                catch
                 {
-                    String s = e.ToString();
                 }
 
                 commandTextBox = new TextBox();
@@ -253,7 +252,7 @@ namespace Universal_Camera_Controller
                 commandTextBox.Name = "commandTextBox";
                 commandTextBox.Size = new Size(251, 28);
                 commandTextBox.TabIndex = 0;
-                commandTextBox.KeyDown += new KeyEventHandler(commandComboBox_Enter);
+                commandTextBox.KeyDown += new KeyEventHandler(commandTextBox_Enter);
 
                 // adding controls to the form
                 commandDlg.Controls.Add(this.commandComboBox);
@@ -275,7 +274,7 @@ namespace Universal_Camera_Controller
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void commandComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        void commandComboBox_DropDownClosed(object sender, EventArgs e)
         {
             if (commandComboBox.Items.Count > 0)
             {
@@ -289,7 +288,7 @@ namespace Universal_Camera_Controller
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void commandComboBox_Enter(object sender, KeyEventArgs e)
+        void commandTextBox_Enter(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
             {
@@ -306,58 +305,58 @@ namespace Universal_Camera_Controller
             string command = commandTextBox.Text;
 
             // save a copy that contains spaces
-            string tempString = command;
+            string typedText = command;
 
             // convert to a byte array
             command = command.Replace(" ", "");
             // The byte count is one more than the number of hex pairs (an odd trailing digit
             // counting as one), because the complement byte is inserted after the opcode. Typing
-            // "56 03" gives snt = 3 and sends 56 A9 03.
-            int snt = ((command.Length + 1) / 2) + 1;
-            byte[] rdata = new byte[snt];
-            int kj = 0;
+            // "56 03" gives byteCount = 3 and sends 56 A9 03.
+            int byteCount = ((command.Length + 1) / 2) + 1;
+            byte[] commandBytes = new byte[byteCount];
+            int dataPairsRead = 0;
             // The text must be whole hex pairs. An empty string or a non-hex character sends
             // nothing, and an odd trailing digit is parsed as a byte by itself.
-            for (int k = 0; k < snt; k++)
+            for (int k = 0; k < byteCount; k++)
             {
-                string tempCommand = command;
+                string pairText = command;
                 if (k > 0)
                 {
-                    // From k = 2 on, all earlier pairs are removed (kj + 1 of them), so the next
-                    // unread pair ends up at the start of tempCommand.
-                    tempCommand = tempCommand.Remove(0, (kj + 1) * 2);
-                    kj = kj + 1;
+                    // From k = 2 on, all earlier pairs are removed (dataPairsRead + 1 of them), so
+                    // the next unread pair ends up at the start of pairText.
+                    pairText = pairText.Remove(0, (dataPairsRead + 1) * 2);
+                    dataPairsRead = dataPairsRead + 1;
                 }
-                if (tempCommand.Length > 2)
+                if (pairText.Length > 2)
                 {
-                    tempCommand = tempCommand.Remove(2);
+                    pairText = pairText.Remove(2);
                 }
-                if (!Byte.TryParse(tempCommand, System.Globalization.NumberStyles.HexNumber, null, out rdata[k]))
+                if (!Byte.TryParse(pairText, System.Globalization.NumberStyles.HexNumber, null, out commandBytes[k]))
                     return;
                 if (k == 0)
                 {
                     // k is advanced past slot 1 here, which holds the complement. The pair after
-                    // the opcode therefore lands in rdata[2].
+                    // the opcode therefore lands in commandBytes[2].
                     k = k + 1;
-                    rdata[1] = (byte)~rdata[0];        // status query command complement
+                    commandBytes[1] = (byte)~commandBytes[0];        // status query command complement
                 }
             }
 
             int responseLength = 1;
             // The high nibble of the opcode chooses the transfer. 0x0n is sent as a read with a
-            // 2-byte reply; 0x1n..0x3n are sent as writes of all snt bytes expecting 2 back. Any
-            // other opcode is not sent, and the box then shows only the opcode.
-            switch (rdata[0] >> 4)
+            // 2-byte reply; 0x1n..0x3n are sent as writes of all byteCount bytes expecting 2 back.
+            // Any other opcode is not sent, and the box then shows only the opcode.
+            switch (commandBytes[0] >> 4)
             {
                 case 0: // reads
                     responseLength = 2;
-                    Read(rdata);
+                    Read(commandBytes);
                     break;
                 case 1:
                 case 2:
                 case 3: // writes
                     responseLength = 2;
-                    Write(rdata, snt, responseLength);
+                    Write(commandBytes, byteCount, responseLength);
                     break;
             }
 
@@ -365,16 +364,16 @@ namespace Universal_Camera_Controller
             commandTextBox.Text = "";
             for (int k = 0; k < responseLength; k++)
             {
-                commandTextBox.Text += String.Format("{0:X2} ", rdata[k]);
+                commandTextBox.Text += String.Format("{0:X2} ", commandBytes[k]);
             }
 
             // add command to combo box list
-            int i = commandComboBox.FindStringExact(tempString);
+            int i = commandComboBox.FindStringExact(typedText);
             if (i >= 0)
             {
                 commandComboBox.Items.RemoveAt(i);
             }
-            commandComboBox.Items.Insert(0, tempString);
+            commandComboBox.Items.Insert(0, typedText);
             // Selecting the item from code does not raise DropDownClosed, so updating the history
             // does not resend the command.
             commandComboBox.SelectedIndex = 0;
@@ -403,9 +402,8 @@ namespace Universal_Camera_Controller
                 }
                 sw.Close();
             }
-            catch (Exception e)
+            catch
             {
-                String s = e.ToString();
             }
 
             commandDlg = null;
@@ -2197,7 +2195,7 @@ namespace Universal_Camera_Controller
 
             Read(status);
 
-            int response = (int)status[1];
+            int response = status[1];
 
             // verify auto gain is enabled
             if ((response & 16) == 16)
@@ -2225,7 +2223,7 @@ namespace Universal_Camera_Controller
 
             Read(status);
 
-            response = (int)status[1];
+            response = status[1];
 
             // verify low gain is enabled
             if ((response & 32) == 32)
@@ -2253,7 +2251,7 @@ namespace Universal_Camera_Controller
             Read(status);
 
             // Only the high nibble is tested. Test pattern counts as on only when it equals 1.
-            int tp = (int)status[1] >> 4;
+            int tp = status[1] >> 4;
 
             // verify test pattern is enabled
             if (tp == 0x01)
@@ -2282,7 +2280,7 @@ namespace Universal_Camera_Controller
 
             // Only bit 7 of the reply is used. 0xF7 and 0x77 in EnableZoom differ only in that
             // bit.
-            int dz = (int)status[1] >> 7;
+            int dz = status[1] >> 7;
 
             // verify zoom is enabled
             if (dz > 0)
@@ -2599,20 +2597,20 @@ namespace Universal_Camera_Controller
         private void ChangeGainMode(bool low = true)
         {
             //Mode is manually changed and update gain
-            byte[] responce = new byte[2];
+            byte[] command = new byte[2];
             if (low)
             {
                 // Set gain mode to LOW
-                responce[0] = 0x1F;
-                responce[1] = (byte)~responce[0];
+                command[0] = 0x1F;
+                command[1] = (byte)~command[0];
             }
             else
             {
                 // Set gain mode to High
-                responce[0] = 0x1E;
-                responce[1] = (byte)~responce[0];
+                command[0] = 0x1E;
+                command[1] = (byte)~command[0];
             }
-            Write(responce, 2, 1);
+            Write(command, 2, 1);
             // The camera is given 100 ms after the mode change before the setting is read back.
             Thread.Sleep(100);
             this.UpdateGain();
@@ -2818,8 +2816,8 @@ namespace Universal_Camera_Controller
 
             Cursor.Current = Cursors.WaitCursor;
 
-            string pp = Application.StartupPath;
-            DirectoryInfo di = new DirectoryInfo(@pp);
+            string startupPath = Application.StartupPath;
+            DirectoryInfo di = new DirectoryInfo(startupPath);
             // Only the first *.bin file in the startup folder is used. If there is none, nothing
             // more is sent and polling starts again.
             FileInfo[] fi = di.GetFiles("*.bin");
@@ -2843,13 +2841,13 @@ namespace Universal_Camera_Controller
             // Each block is 640 * 512 = 327680 words of two bytes, so every pass reads and sends
             // 655360 bytes. With the 3-byte header, the file must hold 3 + 6 * 655360 = 3932163
             // bytes, or ReadByte throws before the last block.
-            int snt = 640 * 512;
+            int wordsPerBlock = 640 * 512;
             // The header is a 3-byte frame id, most significant byte first. For example, 01 02 03
             // gives 0x010203 = 66051.
             byte readData = file.ReadByte();
-            int fileFrameId = (int)readData << 16;
+            int fileFrameId = readData << 16;
             readData = file.ReadByte();
-            fileFrameId = fileFrameId + ((int)readData << 8);
+            fileFrameId = fileFrameId + (readData << 8);
             readData = file.ReadByte();
             fileFrameId = fileFrameId + readData;
             //Send packets
@@ -2858,8 +2856,8 @@ namespace Universal_Camera_Controller
                 // Only passes 1, 2, 3, 5, 6 and 7 send a block, which makes six blocks in all.
                 // Passes 0 and 4 read nothing from the file, so the file holds no data for them.
                 if (i == 0 || i == 4) continue;
-                byte[] img = new byte[snt * 2];
-                for (int j = 0; j < snt * 2; j++)
+                byte[] img = new byte[wordsPerBlock * 2];
+                for (int j = 0; j < wordsPerBlock * 2; j++)
                 {
                     img[j] = file.ReadByte();
                 }
@@ -2869,19 +2867,19 @@ namespace Universal_Camera_Controller
                 command[0] = (byte)(0xD8 + i);
                 command[1] = (byte)(0x27 - i);
 
-                int flag = SerialData.Write(command, 2, 1);
+                int result = SerialData.Write(command, 2, 1);
 
-                if (flag >= 0)
+                if (result >= 0)
                 {
                     // send the image in 4-byte packets
-                    for (int n = 0; n < snt / 2; n++)
+                    for (int n = 0; n < wordsPerBlock / 2; n++)
                     {
                         byte[] sendPackets = new byte[4];
-                        int dummy = 0;
+                        int packetIndex = 0;
                         for (int k = n * 4; k < n * 4 + 4; k++)
                         {
-                            sendPackets[dummy] = img[k];
-                            dummy = dummy + 1;
+                            sendPackets[packetIndex] = img[k];
+                            packetIndex = packetIndex + 1;
                         }
 
                         if (SerialData.PureWrite(sendPackets, 4) == false)
