@@ -185,7 +185,7 @@ namespace Universal_Camera_Controller
             // also stops ReprogramWorker, which treats any nonzero return as a failure.
             if ((status & 0x1) == 0x1)
             {
-                parentForm.ChangeConnectionIndicator(3); ;
+                parentForm.ChangeConnectionIndicator(3);
                 return -4;
             }
 
@@ -322,7 +322,7 @@ namespace Universal_Camera_Controller
                 commandComboBox.Name = "commandComboBox";
                 commandComboBox.Size = new System.Drawing.Size(251, 28);
                 commandComboBox.TabIndex = 1;
-                commandComboBox.DropDownClosed += new EventHandler(commandComboBox_SelectedIndexChanged);
+                commandComboBox.DropDownClosed += new EventHandler(commandComboBox_DropDownClosed);
                 try
                 {
                     // File name comes from TitleBar with spaces turned into underscores, so this
@@ -340,9 +340,8 @@ namespace Universal_Camera_Controller
                     savedFile.Close();
                     commandComboBox.SelectedIndex = 0;
                 }
-                catch (Exception ex)
+                catch
                 {
-                    ex.ToString();
                 }
                 
                 commandTextBox = new TextBox();
@@ -350,7 +349,7 @@ namespace Universal_Camera_Controller
                 commandTextBox.Name = "commandTextBox";
                 commandTextBox.Size = new System.Drawing.Size(251, 28);
                 commandTextBox.TabIndex = 0;
-                commandTextBox.KeyDown += new KeyEventHandler(commandComboBox_Enter);
+                commandTextBox.KeyDown += new KeyEventHandler(commandTextBox_Enter);
                 
                 commandDlg.Controls.Add(commandComboBox);
                 commandDlg.Controls.Add(commandTextBox);
@@ -373,26 +372,25 @@ namespace Universal_Camera_Controller
 
                 StreamWriter savedFile = new StreamWriter(savedCommandPath);
                 
-                for (int i = commandComboBox.Items.Count, index = 0; index < i; index++)
+                for (int numCommands = commandComboBox.Items.Count, index = 0; index < numCommands; index++)
                 {
                     commandComboBox.SelectedIndex = index;
                     savedFile.Write(commandComboBox.SelectedItem);
-                    if (index < i - 1)
+                    if (index < numCommands - 1)
                         savedFile.Write("\r\n");
                 }
 
                 savedFile.Close();
             }
-            catch (Exception ex)
+            catch
             {
-                ex.ToString();
             }
 
             // Clearing the reference lets the next CommandDialog call build a fresh window.
             commandDlg = null;
         }
 
-        private void commandComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        private void commandComboBox_DropDownClosed(object sender, EventArgs e)
         {
             // Picking a history entry copies it into the text box and sends it right away.
             if (commandComboBox.Items.Count > 0)
@@ -402,7 +400,7 @@ namespace Universal_Camera_Controller
             }
         }
 
-        private void commandComboBox_Enter(object sender, KeyEventArgs e) 
+        private void commandTextBox_Enter(object sender, KeyEventArgs e) 
         {
             if (e.KeyCode == Keys.Return)
             {
@@ -418,19 +416,19 @@ namespace Universal_Camera_Controller
         /// </summary>
         private void SendCommand()
         {
-            string temp = commandTextBox.Text;
-            string temp2 = temp;
-            temp = temp.Replace(" ", "");
-            string temp3;
+            string hexText = commandTextBox.Text;
+            string typedText = hexText;
+            hexText = hexText.Replace(" ", "");
+            string commandText;
 
-            if (temp.Length > 2)
-                temp3 = temp.Remove(2);
+            if (hexText.Length > 2)
+                commandText = hexText.Remove(2);
             else
-                temp3 = temp;
+                commandText = hexText;
             byte command = 0;
             UInt32 data = 0;
 
-            if (!byte.TryParse(temp3, System.Globalization.NumberStyles.HexNumber, null, out command))
+            if (!byte.TryParse(commandText, System.Globalization.NumberStyles.HexNumber, null, out command))
                 return;
 
             if ((command & 0x80) == 0x80)
@@ -442,18 +440,18 @@ namespace Universal_Camera_Controller
             {
                 // For a write, the data part must be 1 to 8 hex digits; an empty remainder or more
                 // than 32 bits sends nothing.
-                string temp4 = temp.Substring(temp3.Length);
-                if (!UInt32.TryParse(temp4, System.Globalization.NumberStyles.HexNumber, null, out data))
+                string dataText = hexText.Substring(commandText.Length);
+                if (!UInt32.TryParse(dataText, System.Globalization.NumberStyles.HexNumber, null, out data))
                     return;
                 Write(command, data);
             }
 
             // The history keeps the typed text, not the reformatted read result. The most recent
             // entry goes to the top and an exact duplicate is removed first.
-            int index = commandComboBox.FindStringExact(temp2);
+            int index = commandComboBox.FindStringExact(typedText);
             if (index >= 0)
                 commandComboBox.Items.RemoveAt(index);
-            commandComboBox.Items.Insert(0, temp2);
+            commandComboBox.Items.Insert(0, typedText);
             commandComboBox.SelectedIndex = 0;
         }
         #endregion
@@ -781,7 +779,7 @@ namespace Universal_Camera_Controller
             this.histogramPlateauTextBox.Size = new System.Drawing.Size(100, 26);
             this.histogramPlateauTextBox.TabIndex = 31;
             this.histogramPlateauTextBox.Visible = false;
-            this.histogramPlateauTextBox.KeyDown +=new System.Windows.Forms.KeyEventHandler(histogramPlateauTextBox_TextChanged);
+            this.histogramPlateauTextBox.KeyDown +=new System.Windows.Forms.KeyEventHandler(histogramPlateauTextBox_Enter);
             this.histogramPlateauLabel.Location = new System.Drawing.Point(152, 16);
             this.histogramPlateauLabel.Name = "histogramPlateauLabel";
             this.histogramPlateauLabel.Size = new System.Drawing.Size(50, 23);
@@ -1522,7 +1520,7 @@ namespace Universal_Camera_Controller
         /// </summary>
         private void UpdateStatus()
         {
-            string temp = "";
+            string statusText = "";
             
             if (status == 0)
             {
@@ -1530,22 +1528,22 @@ namespace Universal_Camera_Controller
                 status = (byte)register60;
             }
             if (status == 0x00)
-                temp = "Camera is ready" + "\r\n" + "*No errors";
+                statusText = "Camera is ready" + "\r\n" + "*No errors";
             else
             {
                 if ((status & 0x01) == 0x01)
-                    temp += "Camera is busy" + "\r\n";
+                    statusText += "Camera is busy" + "\r\n";
                 if ((status & 0x02) == 0x02)
-                    temp += "*Bad checksum" + "\r\n";
+                    statusText += "*Bad checksum" + "\r\n";
                 if ((status & 0x04) == 0x04)
-                    temp += "*Timeout" + "\r\n";
+                    statusText += "*Timeout" + "\r\n";
                 if ((status & 0x08) == 0x08)
-                    temp += "*Bad command format" + "\r\n";
+                    statusText += "*Bad command format" + "\r\n";
                 if ((status & 0x10) == 0x10)
-                    temp += "*Undefined register" + "\r\n";
+                    statusText += "*Undefined register" + "\r\n";
             }
             
-            statusTextBox.Text = temp;
+            statusTextBox.Text = statusText;
         }
 
         //called in UpdatePanel to update firmware version string
@@ -1575,8 +1573,8 @@ namespace Universal_Camera_Controller
             UInt32 data;
             Read(0x7B, ref register7B);
             data = register7B & 0xFFFF;
-            string partNumber = data.ToString();
-            serialNumberText.Text = string.Format("Serial Number: {0}", partNumber);
+            string serialNumber = data.ToString();
+            serialNumberText.Text = string.Format("Serial Number: {0}", serialNumber);
         }
 
         /// <summary>
@@ -1691,16 +1689,16 @@ namespace Universal_Camera_Controller
             if ((value & 0x8000) == 0x8000)
                 value |= 0xFFFF0000;
 
-            int temp = (int)value;
+            int brightness = (int)value;
 
             // The clamp keeps the value inside the track bar range; setting a TrackBar value
             // outside that range throws.
-            if (temp < -256)
-                temp = -256;
-            if (temp > 255)
-                temp = 255;
+            if (brightness < -256)
+                brightness = -256;
+            if (brightness > 255)
+                brightness = 255;
             
-            agcBrightnessTrackBar.Value = temp;
+            agcBrightnessTrackBar.Value = brightness;
         }
 
         private void UpdateContrast()
@@ -1708,12 +1706,12 @@ namespace Universal_Camera_Controller
             Read(0x75, ref register75);
             // The low 16 bits of 0x75 hold the contrast gain. The clamp keeps it inside the track
             // bar range of 4 to 45056.
-            int temp = (int)(register75 & 0xFFFF);
-            if (temp < 4)
-                temp = 4;
-            if (temp > 45056)
-                temp = 45056;
-            agcContrastTrackBar.Value = temp;
+            int contrast = (int)(register75 & 0xFFFF);
+            if (contrast < 4)
+                contrast = 4;
+            if (contrast > 45056)
+                contrast = 45056;
+            agcContrastTrackBar.Value = contrast;
         }
 
         private void UpdateAgc()
@@ -1838,11 +1836,11 @@ namespace Universal_Camera_Controller
         private void UpdateNoiseSuppression()
         {
             Read(0x71, ref register71);
-            Byte temp = (byte)((register71 >> 24) & 0x0F);
-            noiseSuppTrackBar.Value = (int)temp;
+            Byte level = (byte)((register71 >> 24) & 0x0F);
+            noiseSuppTrackBar.Value = level;
 
-            if(temp > 0)
-                noiseSuppLabel.Text = string.Format("{0}x", temp + 1);
+            if(level > 0)
+                noiseSuppLabel.Text = string.Format("{0}x", level + 1);
             else
                 noiseSuppLabel.Text = "Off";
 
@@ -1898,20 +1896,20 @@ namespace Universal_Camera_Controller
         private void UpdateCameraLink()
         {
             Read(0x70, ref register70);
-            Byte temp = (byte)(register70 >> 20);
-            if (temp == 4)
+            Byte mode = (byte)(register70 >> 20);
+            if (mode == 4)
             {
                 cameraLinkStandardButton.Checked = true;
                 cameraLinkLowLightButton.Checked = false;
                 cameraLinkUpper14Button.Checked = false;
             }
-            else if (temp == 0)
+            else if (mode == 0)
             {
                 cameraLinkStandardButton.Checked = false;
                 cameraLinkLowLightButton.Checked = true;
                 cameraLinkUpper14Button.Checked = false;
             }
-            else if (temp == 7)
+            else if (mode == 7)
             {
                 cameraLinkStandardButton.Checked = false;
                 cameraLinkLowLightButton.Checked = false;
@@ -1927,20 +1925,20 @@ namespace Universal_Camera_Controller
 
         private void cameraLinkStandardButton_CheckedChanged(object sender, EventArgs e)
         {
-            this.ChangeCameraLinkLMode();
+            this.ChangeCameraLinkMode();
         }
 
         private void cameraLinkLowLightButton_CheckedChanged(object sender, EventArgs e)
         {
-            this.ChangeCameraLinkLMode();
+            this.ChangeCameraLinkMode();
         }
 
         private void cameraLinkUpper14Button_CheckedChanged(object sender, EventArgs e)
         {
-            this.ChangeCameraLinkLMode();
+            this.ChangeCameraLinkMode();
         }
 
-        private void ChangeCameraLinkLMode()
+        private void ChangeCameraLinkMode()
         {
             // Clears bits 20 to 22 and then sets 4 or 7 in that field. The scaled 8-bit mode is
             // the cleared value 0.
@@ -2040,7 +2038,7 @@ namespace Universal_Camera_Controller
         }
  
 
-        private void histogramPlateauTextBox_TextChanged(object sender, KeyEventArgs e)
+        private void histogramPlateauTextBox_Enter(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
             {
@@ -2252,10 +2250,10 @@ namespace Universal_Camera_Controller
         /// </summary>
         private bool WaitForStore(string job)
         {
-            UInt32 temp = 0x0;
-            for (int i = 0; (temp & 0x0004) != 0x0004; i++)
+            UInt32 readStatus = 0x0;
+            for (int i = 0; (readStatus & 0x0004) != 0x0004; i++)
             {
-                if ((i >= 6000) || !Read(0x70, ref temp))
+                if ((i >= 6000) || !Read(0x70, ref readStatus))
                 {
                     MessageBox.Show(job + " failed. UCC will disconnect from the camera following closure of this message box. Please cycle camera power.");
                     parentForm.LostConnection();
@@ -2354,13 +2352,13 @@ namespace Universal_Camera_Controller
                 invert = false;
             }
 
-            byte temp = (byte)((register70 >> 8) & 0x3);
-            if (temp == 0)
+            byte mode = (byte)((register70 >> 8) & 0x3);
+            if (mode == 0)
             {
                 resolution640Button.Checked = true;
                 resolution1280Button.Checked = false;
             }
-            else if (temp == 1)
+            else if (mode == 1)
             {
                 resolution640Button.Checked = false;
                 resolution1280Button.Checked = true;
@@ -2442,9 +2440,9 @@ namespace Universal_Camera_Controller
         /// </summary>
         void UpdateBinning()
         {
-            UInt32 temp = (register70 & 0x60000000) >> 29;
+            UInt32 mode = (register70 & 0x60000000) >> 29;
 
-            switch (temp)
+            switch (mode)
             {
                 case 0: // Off
                     binningOffButton.Checked = true;
@@ -2831,9 +2829,9 @@ namespace Universal_Camera_Controller
 
         private void colorEnhancementTrackBar_Scroll(object sender, EventArgs e)
         {
-            UInt32 temp = (UInt32)(colorEnhancementTrackBar.Value << 24);
+            UInt32 value = (UInt32)(colorEnhancementTrackBar.Value << 24);
             register74 &= 0x00FFFFFF;
-            register74 |= temp;
+            register74 |= value;
             Write(0x74, register74);
             UpdateColorEnhancement();
         }
@@ -2966,7 +2964,7 @@ namespace Universal_Camera_Controller
                         data = (UInt32)(binaryFile.ReadByte() << 24);
                         data += (UInt32)(binaryFile.ReadByte() << 16);
                         data += (UInt32)(binaryFile.ReadByte() << 8);
-                        data += (UInt32)(binaryFile.ReadByte());
+                        data += binaryFile.ReadByte();
                     }
 
                     if (Write(0x62, data) != 0)
@@ -2986,13 +2984,13 @@ namespace Universal_Camera_Controller
                 }
                 for (int i = 0; i < 1000; i++)
                 {
-                    UInt32 temp = 0;
-                    if (!Read(0x61, ref temp))
+                    UInt32 readStatus = 0;
+                    if (!Read(0x61, ref readStatus))
                     {
                         MessageBox.Show("Read command failed.");
                         return;
                     }
-                    if ((temp & 0x80000000) == 0x80000000)
+                    if ((readStatus & 0x80000000) == 0x80000000)
                         break;
                     if (i >= 999)
                     {
@@ -3036,7 +3034,7 @@ namespace Universal_Camera_Controller
             Double milliseconds = 0;
 
             timeSpan = timeTwo - timeNow;
-            milliseconds = (Double)timeSpan.TotalMilliseconds;
+            milliseconds = timeSpan.TotalMilliseconds;
             if (milliseconds == 0)
                 return;
 
@@ -3186,8 +3184,8 @@ namespace Universal_Camera_Controller
             {
                 byte[] sendbuf = new byte[8];
                 byte bytes = 0;
-                string byte1 = "";
-                byte onesBuf = 0;
+                string hexDigits = "";
+                byte digitCount = 0;
                 string line = readFile.ReadLine();
 
                 if (line == "")
@@ -3196,19 +3194,19 @@ namespace Universal_Camera_Controller
                 for (int index = 0; ; index++)
                 {
                     // A line that ends before a terminator or a sixth byte makes Substring throw.
-                    string temp = line.Substring(index, 1);
-                    if ((temp == ";") || (temp == "-") || (temp == "\t"))
+                    string character = line.Substring(index, 1);
+                    if ((character == ";") || (character == "-") || (character == "\t"))
                         break;
-                    else if (temp == " ") { }
+                    else if (character == " ") { }
                     else
                     {
-                        byte1 += temp;
-                        onesBuf++;
-                        if (onesBuf == 2)
+                        hexDigits += character;
+                        digitCount++;
+                        if (digitCount == 2)
                         {
-                            sendbuf[bytes] = Convert.ToByte(Int32.Parse(byte1, System.Globalization.NumberStyles.HexNumber));
-                            onesBuf = 0;
-                            byte1 = "";
+                            sendbuf[bytes] = Convert.ToByte(Int32.Parse(hexDigits, System.Globalization.NumberStyles.HexNumber));
+                            digitCount = 0;
+                            hexDigits = "";
                             bytes++;
                             if (bytes == 6)
                             {
@@ -3342,20 +3340,20 @@ namespace Universal_Camera_Controller
         {
             Read(0x6C, ref register6C);
 
-            byte temp = (byte)((register6C >> 28));
-            if (temp == 0)
+            byte mode = (byte)((register6C >> 28));
+            if (mode == 0)
             {
                 triggeringInternalButton.Checked = true;
                 triggeringExternalButton.Checked = false;
                 triggeringFixedWidthButton.Checked = false;
             }
-            else if (temp == 1)
+            else if (mode == 1)
             {
                 triggeringInternalButton.Checked = false;
                 triggeringExternalButton.Checked = true;
                 triggeringFixedWidthButton.Checked = false;
             }
-            else if (temp == 2)
+            else if (mode == 2)
             {
                 triggeringInternalButton.Checked = false;
                 triggeringExternalButton.Checked = false;
